@@ -1,0 +1,9 @@
+namespace drarono.ecucomm
+{
+	public interface ECUCmdOutputStreamListener
+	{
+		void  wroteECUCmdOutputData(int cnt);
+		void  sendingECUCmd();
+		void  gotReply(bool good);
+	}
+}

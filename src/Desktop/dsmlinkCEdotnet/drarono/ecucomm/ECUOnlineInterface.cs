@@ -1,0 +1,7 @@
+namespace drarono.ecucomm
+{
+	public interface ECUOnlineInterface
+	{
+		ECUCmdOutputStream setOnline(bool val, bool doAutoCache);
+	}
+}

@@ -1,0 +1,4 @@
+namespace drarono.ecucomm
+{
+	public delegate void gotEcucmdHandler(ECUCmd cmd);
+}

@@ -1,0 +1,4 @@
+namespace drarono.ecucomm
+{
+	public delegate void  gotStreamHandler(int[] buf, int off, int len);
+}

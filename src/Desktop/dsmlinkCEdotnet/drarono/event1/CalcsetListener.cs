@@ -1,0 +1,7 @@
+namespace drarono.event1
+{
+	public interface CalcsetListener
+	{
+		void  calcsetChanged(CalcsetEvent e);
+	}
+}

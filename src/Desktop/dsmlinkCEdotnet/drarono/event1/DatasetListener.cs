@@ -1,0 +1,7 @@
+namespace drarono.event1
+{
+	public interface DatasetListener
+	{
+		void  datasetChanged(DatasetEvent e);
+	}
+}

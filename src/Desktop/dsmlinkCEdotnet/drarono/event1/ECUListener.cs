@@ -1,0 +1,7 @@
+namespace drarono.event1
+{
+	public interface ECUListener
+	{
+		void  ecuChanged(ECUEvent e);
+	}
+}

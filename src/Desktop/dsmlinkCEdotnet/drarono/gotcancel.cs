@@ -1,0 +1,4 @@
+namespace drarono
+{
+	public delegate void  gotcancel();
+}

@@ -1,0 +1,37 @@
+using System;
+using drarono.ecucomm;
+using drarono.desc;
+
+namespace drarono.data.Calcroutines
+{
+	public class TechEdgeLinWBCalc : CalcRoutine
+	{
+		internal static readonly System.String[] reqLocs = new System.String[]{"TechEdgeLin-WBO2"};
+		internal int ind;
+		
+		public override void  setInfo(TOC toc, DisplayDesc desc)
+		{
+			ind = toc.indexOf("TechEdgeLin-WBO2");
+			if (ind == - 1)
+			{
+				System.Console.WriteLine("TechEdgeLin-WBO2 not present!");
+				ind = 0;
+			}
+		}
+		
+		protected override void  doPreloopReset()
+		{
+		}
+		
+		public override float next(float[] vals)
+		{
+			float V_out = (vals[ind]+.5f) / 51;
+			return V_out * 2 + 9;
+		}
+		
+		public override System.String[] getReqLocs(int ecuid)
+		{
+			return reqLocs;
+		}
+	}
+}

@@ -1,0 +1,179 @@
+using System;
+using System.Threading;
+using System.Xml.Serialization;
+using drarono.data;
+using drarono.ecucomm;
+using drarono.io;
+using drarono.gui;
+using System.Windows.Forms;
+
+namespace drarono 
+{
+	public class MiscCommandThread : CommandThread 
+	{
+	    //updates from UI
+		internal gotokbtn eventok;
+
+		private int[] miscTools;
+		private int miscBits;
+		private int[] n2oTable;
+		internal Misc miscDialog;
+
+		public MiscCommandThread()
+		{
+		  miscDialog = new Misc();
+		  parentFrame = miscDialog;
+		  eventok  = new gotokbtn(handleok);
+		}
+		  
+		public override bool getData()
+		{
+		  ECU ecu = drarono.data.Environment.getECU();
+		  //get data for run
+		  miscBits = ecu.getFanControlBits();
+		  miscTools = ecu.getMiscTools();
+
+		  if ( ecu.hasReadCapability(0x22000) )
+            n2oTable = ecu.getN2OTable();
+
+		 return true;
+		}
+		
+		public override bool doGet() {
+			if ( miscDialog == null ) {
+			    miscDialog = new Misc();
+				parentFrame = miscDialog;
+				parentFrame = miscDialog;
+			}  
+		  
+			ECU ecu = drarono.data.Environment.getECU();
+		    //Delete all the items base on capability
+			miscDialog.Invoke(new System.EventHandler(Capability));
+   
+			if ( ecu.hasReadCapability(0x10010) ){
+			  miscDialog.Invoke(new System.EventHandler(SetFuelEGR));
+			  if (ecu.hasReadCapability(0x10000)) 
+			     miscDialog.Invoke(new System.EventHandler(SetInje));
+			}
+			else
+			{
+			   System.Windows.Forms.MessageBox.Show("ECU version mismatch.  Please upgrade logger software.","FAILED");
+		       return false;
+			}   
+			
+
+			if (ecu.hasReadCapability(0x8804)) 
+			{
+			  if( ecu.hasReadCapability(0x804) )
+			  {
+			    miscDialog.Invoke(new System.EventHandler(SetFansCas));
+			  }
+			  if( ecu.hasReadCapability(0x8800) )
+			  {
+			    miscDialog.Invoke(new System.EventHandler(SetTime));
+			  }
+
+			  if( ecu.hasReadCapability(0x8000) )
+			  {
+				miscDialog.Invoke(new System.EventHandler(SetInvertCLutch));
+			  }
+			  if( ecu.hasReadCapability(0x22000) )
+			  {
+				miscDialog.Invoke(new System.EventHandler(SetFPS));
+			  }
+
+			} 
+			else
+			{
+			   System.Windows.Forms.MessageBox.Show("ECU version mismatch.  Please upgrade logger software.","FAILED");
+		       return false;
+			}
+                     
+
+			return true;
+		 }
+		
+		public override void doUIupdate() {
+		}
+		
+		public override void pushData()
+		{
+
+		}
+
+		public void handleok()
+		{
+		  miscDialog.Invoke(new System.EventHandler(UpdateText));
+		  gotevent = true;
+		}
+
+         public override void Looping()
+		{
+ 		  miscDialog.Invoke(new System.EventHandler(UpdateText1));
+		  while( !gotevent )
+	      {
+			System.Threading.Thread.Sleep(300);
+		  }
+		  miscDialog.Remok(eventok);
+		  miscDialog.Invoke(new System.EventHandler(CloseDialog));
+		  return;
+		}
+		//update menu
+		private void Capability(object o, System.EventArgs e) 
+		{
+			miscDialog.setCapability();
+		}
+		private void SetFuelEGR(object o, System.EventArgs e) 
+		{
+		    miscDialog.setFuelPump((miscTools[0] & 0x2)!= 0);
+		    miscDialog.setEvap((miscTools[0] & 0x1)!= 0);
+		    miscDialog.setEGR((miscTools[0] & 0x10)!= 0);
+		    miscDialog.setFPR((miscTools[0] & 0x4)!= 0);
+		    miscDialog.setBCS((miscTools[0] & 0x20)!= 0);
+		}
+
+		private void SetInje(object o, System.EventArgs e) 
+		{
+		  miscDialog.setInjMask(miscTools[2]);
+		}
+
+		private void UpdateText1(object o, System.EventArgs e) 
+		{
+		  miscDialog.Text = "Miscellaneous";
+		  miscDialog.Enabled = true;
+		  miscDialog.Attachok(eventok);
+
+		}
+		private void UpdateText(object o, System.EventArgs e) 
+		{
+		  miscDialog.Enabled = false;
+		  miscDialog.Text = "Writing.....";
+		}
+		private void CloseDialog(object o, System.EventArgs e) 
+		{
+			miscDialog.Close();
+		}
+		private void SetFansCas(object o, System.EventArgs e) 
+		{
+		  miscDialog.setFans((miscBits & 0x3)!= 0);
+		  miscDialog.setInvertCAS((miscBits & 0x80)!= 0);
+
+		}
+		private void SetTime(object o, System.EventArgs e) 
+		{
+		  miscDialog.setBaseTiming((miscBits & 0x20)!= 0);
+		  miscDialog.setDiagPin((miscBits & 0x10)!= 0);
+		  miscDialog.setIATBaro((miscBits & 0x8)!= 0);
+		}
+
+		private void SetInvertCLutch(object o, System.EventArgs e) 
+		{
+		  miscDialog.setInvertClutch((miscBits & 0x1)!= 0);
+		}
+
+		private void SetFPS(object o, System.EventArgs e) 
+		{
+		  miscDialog.setFPS((n2oTable[5] & 0x40)!= 0);
+		}
+    }
+}
