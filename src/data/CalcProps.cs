@@ -192,7 +192,7 @@ namespace drarono.data
 		
 		public static void  loadUserProps()
 		{
-			string moduleLocation = Assembly.GetCallingAssembly().GetName().CodeBase; 
+			string moduleLocation = Assembly.GetCallingAssembly().Location;
 			string moduleFilename = Path.GetDirectoryName(moduleLocation);
 		
 			string path = Path.Combine(moduleFilename, "calcroutines.prefs.txt");

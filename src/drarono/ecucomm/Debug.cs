@@ -33,7 +33,7 @@ namespace drarono
 		public static void  logLine(System.String line, bool doErr)
 		{
 			//get the location of the program
-			System.String curdir = System.Reflection.Assembly.GetCallingAssembly().GetName().CodeBase;
+			System.String curdir = System.Reflection.Assembly.GetCallingAssembly().Location;
 			
 			//get the parent folder
 			System.String parentFolder = System.IO.Path.GetDirectoryName(curdir);

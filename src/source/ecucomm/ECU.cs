@@ -2108,15 +2108,7 @@ namespace drarono.ecucomm
 					
 				}
 					port.Open();
-					eis = new ECUCmdInputStream(port);
-					eos = new ECUCmdOutputStream(eis, port, this);
-					readthread = new System.Threading.Thread(new System.Threading.ThreadStart(eis.Run));
-					readthread.Name = "read thread";
-					readthread.IsBackground = true;
-					readthread.Priority = System.Threading.ThreadPriority.AboveNormal;
-					readthread.Start();
-					
-					fireECUEvent(drarono.event1.ECUEvent.ECU_READ_THREAD_OPENED);
+					startReadThread(port.BaseStream);
 					
 				}
 				catch (System.Exception ioe)
@@ -2135,6 +2127,19 @@ namespace drarono.ecucomm
 					throw new System.IO.IOException(ioe.Message);
 				}
 			}
+		}
+
+		private void startReadThread(Stream stream)
+		{
+			eis = new ECUCmdInputStream(stream);
+			eos = new ECUCmdOutputStream(eis, stream, this);
+			readthread = new System.Threading.Thread(new System.Threading.ThreadStart(eis.Run));
+			readthread.Name = "read thread";
+			readthread.IsBackground = true;
+			readthread.Priority = System.Threading.ThreadPriority.AboveNormal;
+			readthread.Start();
+			
+			fireECUEvent(drarono.event1.ECUEvent.ECU_READ_THREAD_OPENED);
 		}
 
 		protected internal virtual void  openSocket(int portNum)

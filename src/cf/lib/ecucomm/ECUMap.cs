@@ -264,6 +264,7 @@ namespace drarono.ecucomm
 				addAlias(ALL_ECU_IDS, LOC_AVCRSensor, GRP_FiveVoltInput);
 				addAlias(ALL_ECU_IDS, LOC_GM3BarSensor, GRP_FiveVoltInput);
 				addAlias(ALL_ECU_IDS, LOC_AEM35BarSensor, GRP_FiveVoltInput);
+				addAlias(ALL_ECU_IDS, LOC_AEM5BarSensor, GRP_FiveVoltInput);
 				addAlias(ALL_ECU_IDS, LOC_ApexELBoostSensor, GRP_FiveVoltInput);
 				addAlias(ALL_ECU_IDS, LOC_ApexELEGTSensor, GRP_FiveVoltInput);
 				addAlias(ALL_ECU_IDS, LOC_Greddy60mmBoost, GRP_FiveVoltInput);

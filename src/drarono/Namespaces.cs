@@ -1,0 +1,3 @@
+// Namespaces that files import and take nothing from.
+namespace drarono.desc {}
+namespace drarono.io {}
