@@ -81,6 +81,11 @@ namespace drarono.data
 			return get(PORT_PROPNAME, string.Empty);
 		}
 
+		public static void set_PortID(string port)
+		{
+			set(PORT_PROPNAME, port);
+		}
+
 		public static bool hasSelectedECUID()
 		{
 			return get(SELECTED_ECUID_PROPNAME, null) != null;

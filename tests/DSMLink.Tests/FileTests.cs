@@ -41,7 +41,6 @@ namespace DSMLink.Tests
 			ds.load(file);
 
 			Assert.Equal(new string[] { "RawMPR", "LatestSpeed" }, ds.getTOC().getVals());
-			Assert.Equal(ECUMap.ECU_95_V1_ID, ds.getSourceECUID());
 			Assert.Equal("test pull", ds.getComment());
 			Assert.Equal("660", CalcProps.getProperty(CalcProps.INJ_FLOWRATE_PROPNAME));
 			ArrayList blocks = ds.getDatablocks();

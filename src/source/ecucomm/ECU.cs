@@ -386,7 +386,7 @@ namespace drarono.ecucomm
 						fireECUEvent(ECUEvent.ECU_OPEN);
 					}
 				}
-				else if (port != null && port.IsOpen == true)
+				else if (isOpen())
 				{
 					closePorts();
 				}
@@ -1807,6 +1807,8 @@ namespace drarono.ecucomm
 		{
 			lock (this)
 			{
+				if (socket != null)
+					return socket.Connected;
 				if (port == null)
 					return false;
 				if (port.IsOpen)
@@ -2149,7 +2151,7 @@ namespace drarono.ecucomm
 				try
 				{
 					socket = new System.Net.Sockets.TcpClient("localhost", portNum);
-					fireECUEvent(drarono.event1.ECUEvent.ECU_READ_THREAD_OPENED);	
+					startReadThread(socket.GetStream());
 				}
 				catch (System.Exception ioe)
 				{

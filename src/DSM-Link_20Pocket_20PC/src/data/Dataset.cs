@@ -386,6 +386,7 @@ namespace drarono.data
 	    {
 	    	lock( this ) {
 				ECU ecu = Environment.getECU();
+				clearDatablocks();	// blocks of an earlier TOC do not fit the ECU's
 				if( toc == null || !haveECUTOC )
 					readECUTOC();
 
