@@ -26,7 +26,7 @@ namespace DSMLink.Tests
 		{
 			Setup.Settings();
 			Dataset ds = Dataset.getInstance();
-			ds.reset();
+			ds.getDatablocks().Clear();
 			ds.forceNewTOC(new TOC(ECUMap.ECU_95_V1_ID, new string[] { "RawMPR", "LatestSpeed" }));
 			ds.getDatablocks().Add(new Datablock(new float[] { 0, 1875, 20 }));
 			ds.getDatablocks().Add(new Datablock(new float[] { 50000, 1250, 22 }));

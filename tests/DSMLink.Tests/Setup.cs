@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using drarono.data;
 using drarono.standin;
 using Environment = drarono.data.Environment;
@@ -43,6 +45,96 @@ namespace DSMLink.Tests
 		{
 			Environment.getECU().setOnline(false);
 			Ecu.stop();
+		}
+	}
+
+	/// <summary>A UI thread, as the program's own, for the screens and their command threads.</summary>
+	public static class UI
+	{
+		private static Form host;
+
+		/// <summary>The UI thread's form, made on first use.</summary>
+		public static Form Host
+		{
+			get
+			{
+				lock (typeof(UI))
+				{
+					if (host == null)
+					{
+						Form made = null;
+						ManualResetEvent ready = new ManualResetEvent(false);
+						Thread ui = new Thread(() =>
+						{
+							made = new Form();
+							made.Show();
+							ready.Set();
+							Application.Run();
+						});
+						ui.IsBackground = true;
+						ui.SetApartmentState(ApartmentState.STA);
+						ui.Start();
+						ready.WaitOne();
+						host = made;
+					}
+					return host;
+				}
+			}
+		}
+
+		public static T Do<T>(Func<T> f)
+		{
+			return (T)Host.Invoke(f);
+		}
+
+		public static void Do(Action a)
+		{
+			Host.Invoke(a);
+		}
+
+		/// <summary>Polls cond on the UI thread until it holds; false after 15 s.</summary>
+		public static bool WaitFor(Func<bool> cond)
+		{
+			for (int i = 0; i < 300; i++)
+			{
+				if (Do(cond))
+					return true;
+				Thread.Sleep(50);
+			}
+			return false;
+		}
+
+		/// <summary>Starts a command thread as Form1 does.</summary>
+		public static Thread Start(drarono.CommandThread command)
+		{
+			Thread t = new Thread(new ThreadStart(command.Run));
+			t.IsBackground = true;
+			t.Start();
+			return t;
+		}
+
+		/// <summary>The open form of type T, once it shows.</summary>
+		public static T Open<T>() where T : Form
+		{
+			T found = null;
+			WaitFor(() =>
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f is T && f.Visible)
+						found = (T)f;
+				return found != null;
+			});
+			return found;
+		}
+
+		public static Control Find(Control parent, string name)
+		{
+			return parent.Controls.Find(name, true)[0];
+		}
+
+		public static void Click(Control parent, string name)
+		{
+			((Button)Find(parent, name)).PerformClick();
 		}
 	}
 }

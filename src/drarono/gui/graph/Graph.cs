@@ -209,7 +209,7 @@ namespace drarono.gui.graph
 			
 			if (numPointsDrawn > values.Count)
 				numPointsDrawn = values.Count;
-			if (numPointsDrawn <= 0)
+			if (numPointsDrawn < 2)	// a line needs two points
 				return ;
 			
 			//array to hold all the lines and points to be drawn

@@ -417,7 +417,7 @@ namespace drarono.gui {
 			// 
 			// GraphPanel
 			// 
-			this.BackColor = System.Windows.Forms.SystemColors.InfoText;
+			this.BackColor = System.Drawing.SystemColors.InfoText;
 			this.Size = new System.Drawing.Size(400, 400);
 			this.ResumeLayout(false);
 		}
