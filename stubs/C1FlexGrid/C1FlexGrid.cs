@@ -281,16 +281,18 @@ namespace C1.Win.C1FlexGrid
 					return null;
 				return base.Rows[row].Cells[col].Value;
 			}
+			set { base.Rows[row].Cells[col].Value = value; }
 		}
 
+		/// <summary>Adds a row; tabs separate its columns' text.</summary>
 		public void AddItem(string text)
 		{
-			base.Rows.Add(text);
+			base.Rows.Add(text.Split('\t'));
 		}
 
 		public void AddItem(string text, int index)
 		{
-			base.Rows.Insert(index, text);
+			base.Rows.Insert(index, text.Split('\t'));
 		}
 
 		public void RemoveItem(int index)
