@@ -19,14 +19,14 @@ namespace DSMLink.Tests
 		}
 
 		/// <summary>Starts a screen's command thread as Form1 does, once its table shows.</summary>
-		static Thread Open(CommandThread command, Form dialog, string title)
+		internal static Thread Open(CommandThread command, Form dialog, string title)
 		{
 			Thread worker = UI.Start(command);
 			Assert.True(UI.WaitFor(() => dialog.Text == title));
 			return worker;
 		}
 
-		static void Close(Thread worker, Form dialog)
+		internal static void Close(Thread worker, Form dialog)
 		{
 			Assert.True(worker.Join(10000));
 			Assert.True(dialog.IsDisposed);

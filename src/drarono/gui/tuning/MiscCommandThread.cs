@@ -13,6 +13,7 @@ namespace drarono
 	{
 	    //updates from UI
 		internal gotokbtn eventok;
+		internal gotcancel eventcancel;
 
 		private int[] miscTools;
 		private int miscBits;
@@ -24,6 +25,7 @@ namespace drarono
 		  miscDialog = new Misc();
 		  parentFrame = miscDialog;
 		  eventok  = new gotokbtn(handleok);
+		  eventcancel = new gotcancel(handlecancel);
 		}
 		  
 		public override bool getData()
@@ -94,16 +96,65 @@ namespace drarono
 		 }
 		
 		public override void doUIupdate() {
+			ECU ecu = drarono.data.Environment.getECU();
+			if ( ecu.hasReadCapability(0x10010) ){
+			  miscTools[0] = setBits(miscTools[0], 0x2, miscDialog.getFuelPump());
+			  miscTools[0] = setBits(miscTools[0], 0x1, miscDialog.getEvap());
+			  miscTools[0] = setBits(miscTools[0], 0x10, miscDialog.getEGR());
+			  miscTools[0] = setBits(miscTools[0], 0x4, miscDialog.getFPR());
+			  miscTools[0] = setBits(miscTools[0], 0x20, miscDialog.getBCS());
+			  if (ecu.hasReadCapability(0x10000))
+			    miscTools[2] = miscDialog.getInjMask();
+			}
+			if( ecu.hasReadCapability(0x804) )
+			{
+			  miscBits = setBits(miscBits, 0x3, miscDialog.getFans());
+			  miscBits = setBits(miscBits, 0x80, miscDialog.getInvertCAS());
+			}
+			if( ecu.hasReadCapability(0x8800) )
+			{
+			  miscBits = setBits(miscBits, 0x20, miscDialog.getBaseTiming());
+			  miscBits = setBits(miscBits, 0x10, miscDialog.getDiagPin());
+			  miscBits = setBits(miscBits, 0x8, miscDialog.getIATBaro());
+			}
+			if( ecu.hasReadCapability(0x8000) )
+			  miscBits = setBits(miscBits, 0x1, miscDialog.getInvertClutch());
+			if( ecu.hasReadCapability(0x22000) )
+			  n2oTable[5] = setBits(n2oTable[5], 0x40, miscDialog.getFPS());
+		}
+
+		internal static int setBits(int value, int mask, bool on)
+		{
+			return on ? (value | mask) : (value & ~mask);
 		}
 		
 		public override void pushData()
 		{
-
+			try
+			{
+			  ECU ecu = drarono.data.Environment.getECU();
+			  ecu.setMiscTools(miscTools);
+			  ecu.setFanControlBits(miscBits);
+			  if ( n2oTable != null )
+			    ecu.setN2OTable(n2oTable);
+			}
+			catch (System.Exception ex)
+			{
+			  failureException = ex;
+			  cleanuprun();
+			}
 		}
 
 		public void handleok()
 		{
+		  doUIupdate();
 		  miscDialog.Invoke(new System.EventHandler(UpdateText));
+		  pushData();
+		  gotevent = true;
+		}
+
+		public void handlecancel()
+		{
 		  gotevent = true;
 		}
 
@@ -115,6 +166,7 @@ namespace drarono
 			System.Threading.Thread.Sleep(300);
 		  }
 		  miscDialog.Remok(eventok);
+		  miscDialog.Remcancel(eventcancel);
 		  miscDialog.Invoke(new System.EventHandler(CloseDialog));
 		  return;
 		}
@@ -142,6 +194,7 @@ namespace drarono
 		  miscDialog.Text = "Miscellaneous";
 		  miscDialog.Enabled = true;
 		  miscDialog.Attachok(eventok);
+		  miscDialog.Attachcancel(eventcancel);
 
 		}
 		private void UpdateText(object o, System.EventArgs e) 
