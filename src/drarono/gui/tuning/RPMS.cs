@@ -11,11 +11,8 @@ namespace drarono
 	/// </summary>
 	public class RPMS : TuningDialog
 	{
-		private System.Windows.Forms.Label label1;
-
-		public RPMS()
+		public RPMS() : base("RPMS", "RPM settings")
 		{
-			InitializeComponent();
 			show();
 		}
 
@@ -31,18 +28,6 @@ namespace drarono
 			}
 			else
 				addRows("RPM", 2, 58, 10000);
-		}
-
-		private void InitializeComponent()
-		{
-			this.label1 = new System.Windows.Forms.Label();
-			this.label1.Location = new System.Drawing.Point(8, 8);
-			this.label1.Size = new System.Drawing.Size(224, 20);
-			this.label1.Text = "RPM settings";
-			this.Controls.Add(this.label1);
-
-			addGrid(32, 216);
-			this.Text = "RPMS";
 		}
 	}
 }

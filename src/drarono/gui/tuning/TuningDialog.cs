@@ -49,6 +49,18 @@ namespace drarono
 			this.Menu = mainMenu1;
 		}
 
+		/// <summary>A screen that shows one table: a heading above a grid of its values.</summary>
+		protected TuningDialog(string title, string heading) : this()
+		{
+			System.Windows.Forms.Label label1 = new System.Windows.Forms.Label();
+			label1.Location = new System.Drawing.Point(8, 8);
+			label1.Size = new System.Drawing.Size(224, 20);
+			label1.Text = heading;
+			this.Controls.Add(label1);
+			addGrid(32, 216);
+			this.Text = title;
+		}
+
 		//shows this dialog
 		//ok and cancel disabled, dialog blocked
 		public void show()
