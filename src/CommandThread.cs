@@ -204,7 +204,7 @@ namespace drarono
          }
          //new capture filename = runmmddyyhhmm-n - always >1
          data.Dataset ds=data.Dataset.getInstance();
-         ds.startCapture(rnn);
+         ds.startCapture(fi1.FullName);
 
          return true;
       }
@@ -224,6 +224,63 @@ namespace drarono
 
       public override void Looping()
       {
+      }
+   }
+
+   // a menu job done in one step on its thread (doGet), with no screen of its own
+   abstract class MenuJobThread : CommandThread
+   {
+      public override void doUIupdate() {}
+      public override void pushData() {}
+      public override Boolean getData() { return true; }
+      public override void Looping() {}
+   }
+
+   // ECU > Online / Offline, as the menu item's text says
+   class DoOnlineThread : MenuJobThread
+   {
+      public String text;
+
+      public override Boolean doGet()
+      {
+         data.Environment.getECU().setOnline(text == "Online");
+         return true;
+      }
+   }
+
+   // Stream > Stream On / Stream Off, as the menu item's text says
+   class StreamCommandThread : MenuJobThread
+   {
+      public String input;
+
+      public override Boolean doGet()
+      {
+         data.Dataset ds = data.Dataset.getInstance();
+         bool on = input == "Stream On";
+         if (on && ds.getFilename() == null)
+            ds.getECUTOC();   // so the stream's values reach the graph; a loaded file keeps its own
+         data.Environment.getECU().setStreamState(on);
+         return true;
+      }
+   }
+
+   // Stream > Capture Stop
+   class doStopThread : MenuJobThread
+   {
+      public override Boolean doGet()
+      {
+         data.Dataset.getInstance().stopCapture();
+         return true;
+      }
+   }
+
+   // Load/Save > Load From ECU: reads every table the ECU has into its cache
+   class LoadAllThread : MenuJobThread
+   {
+      public override Boolean doGet()
+      {
+         data.Environment.getECU().fetchAll();
+         return true;
       }
    }
 

@@ -22,7 +22,7 @@ namespace drarono
 	public class Form1 : System.Windows.Forms.Form
 	{	
 		#region Private fields declaration
-		private drarono.gui.SelectECU selectecu;
+		private SelectECU selectecu;
 		private System.Windows.Forms.MenuItem ScaleItem;
 		private drarono.gui.GraphPanel grph;
 		#endregion
@@ -97,6 +97,7 @@ namespace drarono
 			Controls.Add(grph);
 			this.Graph.Checked = true;
 			Blank.Checked = false;
+			CreateHandle();	// the graph panel invokes on it as it turns on
 			grph.turnOn();
 			grph.Show();
 			

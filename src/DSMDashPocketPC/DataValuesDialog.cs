@@ -181,7 +181,7 @@ namespace drarono
 			// 
 			this.addBtn.Location = new System.Drawing.Point(96, 55);
 			this.addBtn.Name = "addBtn";
-			this.addBtn.Size = new System.Drawing.Size(48, 20);
+			this.addBtn.Size = new System.Drawing.Size(48, 24);
             this.addBtn.TabIndex = 7;
 			this.addBtn.Text = "--->";
 			this.addBtn.Click += new System.EventHandler(this.addBtn_Click);
@@ -191,7 +191,7 @@ namespace drarono
 			// 
 			this.removeBtn.Location = new System.Drawing.Point(96, 81);
 			this.removeBtn.Name = "removeBtn";
-			this.removeBtn.Size = new System.Drawing.Size(48, 20);
+			this.removeBtn.Size = new System.Drawing.Size(48, 24);
             this.removeBtn.TabIndex = 6;
 			this.removeBtn.Text = "<---";
 			this.removeBtn.Click += new System.EventHandler(this.removeBtn_Click);
@@ -201,7 +201,7 @@ namespace drarono
 			// 
 			this.upBtn.Location = new System.Drawing.Point(96, 131);
 			this.upBtn.Name = "upBtn";
-			this.upBtn.Size = new System.Drawing.Size(48, 20);
+			this.upBtn.Size = new System.Drawing.Size(48, 24);
             this.upBtn.TabIndex = 5;
 			this.upBtn.Text = "UP";
 			this.upBtn.Click += new System.EventHandler(this.upBtn_Click);
@@ -211,7 +211,7 @@ namespace drarono
 			// 
 			this.downBtn.Location = new System.Drawing.Point(96, 107);
 			this.downBtn.Name = "downBtn";
-			this.downBtn.Size = new System.Drawing.Size(48, 20);
+			this.downBtn.Size = new System.Drawing.Size(48, 24);
             this.downBtn.TabIndex = 4;
 			this.downBtn.Text = "Down";
 			this.downBtn.Click += new System.EventHandler(this.downBtn_Click);
@@ -221,7 +221,7 @@ namespace drarono
 			// 
 			this.renameBtn.Location = new System.Drawing.Point(88, 183);
 			this.renameBtn.Name = "renameBtn";
-			this.renameBtn.Size = new System.Drawing.Size(62, 20);
+			this.renameBtn.Size = new System.Drawing.Size(62, 24);
             this.renameBtn.TabIndex = 3;
 			this.renameBtn.Text = "Rename";
 			this.renameBtn.Click += new System.EventHandler(this.renameBtn_Click);
@@ -231,7 +231,7 @@ namespace drarono
 			// 
 			this.propsBtn.Location = new System.Drawing.Point(96, 157);
 			this.propsBtn.Name = "propsBtn";
-			this.propsBtn.Size = new System.Drawing.Size(48, 20);
+			this.propsBtn.Size = new System.Drawing.Size(48, 24);
             this.propsBtn.TabIndex = 2;
 			this.propsBtn.Text = "Props";
 			this.propsBtn.Click += new System.EventHandler(this.propsBtn_Click);

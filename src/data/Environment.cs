@@ -111,9 +111,19 @@ namespace drarono.data
 			return get(AUTO_CACHE_PROPNAME, "false") == "True";
 		}
 
+		public static void setAutoECUCache(bool val)
+		{
+			set(AUTO_CACHE_PROPNAME, val);
+		}
+
 		public static bool getAutoframeOnCapture()
 		{
 			return get(AUTOFRAME_PROPNAME, "false") == "True";
+		}
+
+		public static void setAutoframeOnCapture(bool val)
+		{
+			set(AUTOFRAME_PROPNAME, val);
 		}
 
 		public static void setAutoFilenameOnCapture(bool val)
@@ -124,6 +134,11 @@ namespace drarono.data
 		public static string getDefaultComment()
 		{
 			return get(COMMENT_PROPNAME, string.Empty);
+		}
+
+		public static void setDefaultComment(string comment)
+		{
+			set(COMMENT_PROPNAME, comment);
 		}
 
 		public static string getDefaultCalcsetString()
@@ -146,9 +161,19 @@ namespace drarono.data
 			return Math.Max(1, getInt(GRAPH_UPDATE_PROPNAME, 1));
 		}
 
+		public static void setGraphUpdateInt(int interval)
+		{
+			set(GRAPH_UPDATE_PROPNAME, interval);
+		}
+
 		public static int getTextUpdateInt()
 		{
 			return Math.Max(1, getInt(TEXT_UPDATE_PROPNAME, 1));
+		}
+
+		public static void setTextUpdateInt(int interval)
+		{
+			set(TEXT_UPDATE_PROPNAME, interval);
 		}
 
 		/// <summary>The graph's time width, in microseconds as the datablocks' timestamps.</summary>

@@ -244,7 +244,9 @@ namespace drarono.standin
 			{
 				double seconds = (DateTime.Now - startTime).TotalSeconds;
 				run(seconds);
-				frame.addAddrBits((int)(seconds * 250000) & 0xFFFF);
+				int clock = (int)(seconds * 250000) & 0xFFFF;	// 4 us ticks
+				frame.add8Bits(clock >> 8);
+				frame.add8Bits(clock);
 				ArrayList locs = new ArrayList(baseLocs);
 				locs.AddRange(extraLocs);
 				foreach (int loc in locs)

@@ -136,5 +136,49 @@ namespace DSMLink.Tests
 		{
 			((Button)Find(parent, name)).PerformClick();
 		}
+
+		/// <summary>Opens a menu of the main window and clicks one of its items, as a user does.</summary>
+		public static void Menu(Form form, string top, string item)
+		{
+			Do(() =>
+			{
+				MenuItem menu = Item(form.Menu.MenuItems, top);
+				typeof(MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(menu, new object[] { EventArgs.Empty });
+				MenuItem chosen = Item(menu.MenuItems, item);
+				if (!chosen.Enabled)
+					throw new InvalidOperationException(top + " > " + item + " is disabled");
+				form.BeginInvoke(new Action(chosen.PerformClick));
+			});
+		}
+
+		static MenuItem Item(Menu.MenuItemCollection items, string text)
+		{
+			foreach (MenuItem m in items)
+				if (m.Text.Trim() == text)
+					return m;
+			throw new ArgumentException("no menu item " + text);
+		}
+
+		/// <summary>Answers the open file dialog with a path.</summary>
+		public static void AnswerFileDialog(string path)
+		{
+			Form dialog = null;
+			Assert.True(WaitFor(() =>
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f.GetType().Name == "DialogForm" && f.Visible)
+						dialog = f;
+				return dialog != null;
+			}));
+			Do(() =>
+			{
+				foreach (Control c in dialog.Controls)
+					if (c is ComboBox && ((ComboBox)c).DropDownStyle != ComboBoxStyle.DropDownList)
+						c.Text = path;
+				foreach (Control c in dialog.Controls)
+					if (c is Button && (c.Text == "Save" || c.Text == "Open"))
+						((Button)c).PerformClick();
+			});
+		}
 	}
 }

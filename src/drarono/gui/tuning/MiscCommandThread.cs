@@ -167,7 +167,6 @@ namespace drarono
 		  }
 		  miscDialog.Remok(eventok);
 		  miscDialog.Remcancel(eventcancel);
-		  miscDialog.Invoke(new System.EventHandler(CloseDialog));
 		  return;
 		}
 		//update menu

@@ -41,12 +41,12 @@ namespace drarono
 			this.Cancel.Text = "Cancel";
 			this.Cancel.Click += new System.EventHandler(this.cancelBtn_Click);
 
+			this.Menu = mainMenu1;
 			this.BackColor = System.Drawing.Color.Silver;
 			this.ClientSize = new System.Drawing.Size(240, 293);
 			this.ControlBox = false;
 			this.Controls.Add(this.Cancel);
 			this.Controls.Add(this.ok);
-			this.Menu = mainMenu1;
 		}
 
 		/// <summary>A screen that shows one table: a heading above a grid of its values.</summary>

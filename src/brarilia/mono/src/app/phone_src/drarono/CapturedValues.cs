@@ -337,7 +337,7 @@ namespace drarono
 			// 
 			this.addBtn.Location = new System.Drawing.Point(24, 192);
 			this.addBtn.Name = "addBtn";
-			this.addBtn.Size = new System.Drawing.Size(64, 20);
+			this.addBtn.Size = new System.Drawing.Size(64, 24);
 			this.addBtn.TabIndex = 7;
 			this.addBtn.Text = "Add";
 			this.addBtn.Click += new System.EventHandler(this.addBtn_Click);
@@ -355,7 +355,7 @@ namespace drarono
 			// 
 			this.removeBtn.Location = new System.Drawing.Point(120, 192);
 			this.removeBtn.Name = "removeBtn";
-			this.removeBtn.Size = new System.Drawing.Size(56, 20);
+			this.removeBtn.Size = new System.Drawing.Size(56, 24);
 			this.removeBtn.TabIndex = 5;
 			this.removeBtn.Text = "Rem";
 			this.removeBtn.Click += new System.EventHandler(this.remove_btn_Click);
@@ -364,7 +364,7 @@ namespace drarono
 			// 
 			this.resetBtn.Location = new System.Drawing.Point(184, 192);
 			this.resetBtn.Name = "resetBtn";
-			this.resetBtn.Size = new System.Drawing.Size(56, 20);
+			this.resetBtn.Size = new System.Drawing.Size(56, 24);
 			this.resetBtn.TabIndex = 4;
 			this.resetBtn.Text = "Reset";
 			this.resetBtn.Click += new System.EventHandler(this.resetBtn_Click);
