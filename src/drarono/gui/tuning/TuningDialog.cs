@@ -152,7 +152,12 @@ namespace drarono
 
 		public void SetValue(int row, int value)
 		{
-			valueGrid[row, 1] = Convert.ToString(Math.Max(rowMin[row], Math.Min(rowMax[row], value)));
+			valueGrid[row, 1] = Convert.ToString(inRange(row, value));
+		}
+
+		private int inRange(int row, int value)
+		{
+			return Math.Max(rowMin[row], Math.Min(rowMax[row], value));
 		}
 
 		/// <summary>The row's value, put back inside its range; text that is no number reads as 0.</summary>
@@ -161,8 +166,9 @@ namespace drarono
 			int value;
 			if (!int.TryParse(Convert.ToString(valueGrid[row, 1]), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
 				value = 0;
-			SetValue(row, value);
-			return Math.Max(rowMin[row], Math.Min(rowMax[row], value));
+			value = inRange(row, value);
+			valueGrid[row, 1] = Convert.ToString(value);
+			return value;
 		}
 	}
 }
