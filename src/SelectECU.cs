@@ -204,6 +204,7 @@ namespace drarono
       public void setN2OEnable(bool val)
       {
          enableN2OCB.Checked = val;
+         enableN2OCB_CheckStateChanged(null, null);
       }
 
       public int getLoRPM()

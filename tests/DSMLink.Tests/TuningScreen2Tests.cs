@@ -75,6 +75,9 @@ namespace DSMLink.Tests
 			});
 			Close(worker, dialog);
 			Assert.Equal(new int[] { 109, 156, 80, 30, 4, 0x01, 5 }, standIn.Ecu.getTable(ECU.N2O_V2_CAPABILITY_ID));
+
+			command = UI.Do(() => new N2oCommandThread());
+			TuningScreenTests.AssertFieldsEnabled(command, command.n2oDialog, "Nitrous Dialog");
 		}
 
 		[Fact]

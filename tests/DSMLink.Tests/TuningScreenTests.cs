@@ -32,6 +32,23 @@ namespace DSMLink.Tests
 			Assert.True(dialog.IsDisposed);
 		}
 
+		internal static void AssertFieldsEnabled(CommandThread command, Form dialog, string title)
+		{
+			Thread worker = Open(command, dialog, title);
+			UI.Do(() =>
+			{
+				Button cancel = null;
+				foreach (Control field in dialog.Controls)
+				{
+					Assert.True(field.Enabled, field.Text);
+					if (field.Text == "Cancel")
+						cancel = (Button)field;
+				}
+				cancel.PerformClick();
+			});
+			Close(worker, dialog);
+		}
+
 		[Fact]
 		public void TimingShowsTheTableAndWritesAnEditOnOk()
 		{
@@ -154,6 +171,10 @@ namespace DSMLink.Tests
 			});
 			Close(worker, dialog);
 			Assert.Equal(new int[] { 5, 192, 8 | 4 }, standIn.Ecu.getTable(ECU.TPS_V1_CAPABILITY_ID));
+
+			// loaded with Adjust TPS and Enable Idle Sw on, the fields they govern take input
+			command = UI.Do(() => new TPSCommandThread());
+			AssertFieldsEnabled(command, command.tpsDialog, "TPS Dialog");
 		}
 	}
 }

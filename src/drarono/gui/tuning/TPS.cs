@@ -122,6 +122,7 @@ private System.Windows.Forms.MainMenu mainMenu1;
     public void setAdjustTPS(bool value)
 	{
 		adjTPSCB.Checked = value;
+		stateChanged(null, null);
 	}
 
 	public void setTPSOffset(int value)
@@ -137,6 +138,7 @@ private System.Windows.Forms.MainMenu mainMenu1;
 	public void setDisableIdle(bool value)
 	{
 		enableIdleCB.Checked = !value;
+		stateChanged(null, null);
 	}
 	
 	public void setMovingIdle(bool value)
