@@ -255,11 +255,10 @@ namespace drarono
 
       public override Boolean doGet()
       {
-         data.Dataset ds = data.Dataset.getInstance();
-         bool on = input == "Stream On";
-         if (on && ds.getFilename() == null)
-            ds.getECUTOC();   // so the stream's values reach the graph; a loaded file keeps its own
-         data.Environment.getECU().setStreamState(on);
+         if (input == "Stream On")
+            data.Dataset.getInstance().startCapture(null);   // into memory: a capture's or loaded file's name goes
+         else
+            data.Environment.getECU().setStreamState(false);
          return true;
       }
    }

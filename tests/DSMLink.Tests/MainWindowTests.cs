@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -73,10 +74,17 @@ namespace DSMLink.Tests
 		[Fact]
 		public void StreamOnBringsLiveValuesAndStreamOffStopsThem()
 		{
-			if (ds.getFilename() != null)
-				ds.reset();	// no file open: a loaded file keeps its own values
+			// after a capture has stopped, its file does not hold the live values back
+			UI.Menu(main, "Stream", "Capture");
+			Assert.True(UI.WaitFor(() => ecu.isStreaming() && ds.getDatablocks().Count >= 5));
+			UI.Menu(main, "Stream", "Capture Stop");
+			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
+			File.Delete(ds.getFilename());
+			ArrayList blocks = Calcset.getInstance().getDatablocks();
+			object captured = blocks[blocks.Count - 1];
+
 			UI.Menu(main, "Stream", "Stream On");
-			Assert.True(UI.WaitFor(() => ecu.isStreaming() && Calcset.getInstance().getDatablocks().Count > 3));
+			Assert.True(UI.WaitFor(() => ecu.isStreaming() && blocks.Count > 3 && blocks[blocks.Count - 1] != captured));
 			Assert.Equal("RawMPR", ds.getTOC().getVals()[0]);
 			UI.Menu(main, "Stream", "Stream Off");
 			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
