@@ -47,6 +47,15 @@ namespace DSMLink.Tests
 			return file;
 		}
 
+		/// <summary>Stream > Capture until the dataset holds some blocks, then Stream > Capture Stop.</summary>
+		void CaptureAndStop(int blocks)
+		{
+			UI.Menu(main, "Stream", "Capture");
+			Assert.True(UI.WaitFor(() => ecu.isStreaming() && ds.getDatablocks().Count >= blocks));
+			UI.Menu(main, "Stream", "Capture Stop");
+			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
+		}
+
 		[Fact]
 		public void TheStartBuildsTheMainWindowAfterAskingTheEcuType()
 		{
@@ -75,10 +84,7 @@ namespace DSMLink.Tests
 		public void StreamOnBringsLiveValuesAndStreamOffStopsThem()
 		{
 			// after a capture has stopped, its file does not hold the live values back
-			UI.Menu(main, "Stream", "Capture");
-			Assert.True(UI.WaitFor(() => ecu.isStreaming() && ds.getDatablocks().Count >= 5));
-			UI.Menu(main, "Stream", "Capture Stop");
-			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
+			CaptureAndStop(5);
 			File.Delete(ds.getFilename());
 			ArrayList blocks = Calcset.getInstance().getDatablocks();
 			object captured = blocks[blocks.Count - 1];
@@ -93,10 +99,7 @@ namespace DSMLink.Tests
 		[Fact]
 		public void CaptureWritesADatFileAndExportWritesItsDisplayedValues()
 		{
-			UI.Menu(main, "Stream", "Capture");
-			Assert.True(UI.WaitFor(() => ecu.isStreaming() && ds.getDatablocks().Count >= 10));
-			UI.Menu(main, "Stream", "Capture Stop");
-			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
+			CaptureAndStop(10);
 			string captured = ds.getFilename();
 			try
 			{
