@@ -85,11 +85,18 @@ namespace DSMLink.Tests
 			{
 				Pick(dialog.sourceList, "Battery");
 				UI.Click(dialog, "addBtn");
-				UI.Click(dialog, "ok_btn");
+				// a five-volt input asks which input it is on
+				Pick(dialog.sourceList, "GreddyBoost52");
+				dialog.BeginInvoke(new Action(() => UI.Click(dialog, "addBtn")));
 			});
+			AliasSelectDialog alias = UI.Open<AliasSelectDialog>();
+			UI.Do(() => FindButton(alias, "OK").PerformClick());
+			Assert.True(UI.WaitFor(() => !alias.Visible));
+			UI.Do(() => UI.Click(dialog, "ok_btn"));
 			Assert.True(worker.Join(10000));
 			Assert.Contains("RawBatVolts", Dataset.getInstance().getECUTOC().getVals());
-			Assert.Equal(new System.Collections.ArrayList { 0x90 }, Environment.getECU().getTable());
+			// the MDP sensor's input (0x97) carries GreddyBoost52
+			Assert.Equal(new System.Collections.ArrayList { 0x97, 0x90 }, Environment.getECU().getTable());
 			Environment.getECU().setTable(new System.Collections.ArrayList());
 		}
 

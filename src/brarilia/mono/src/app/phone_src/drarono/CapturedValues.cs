@@ -564,8 +564,7 @@ namespace drarono
 						displayList.Add(entry.getLocName() + " - " + entry.getLocDesc());
 					}
 					aliasDialog.setListOptions(displayList);
-                    //setting visiblity flags so that focus can be shown during this (modal) dialog
-					aliasDialog.Visible = true;
+                    //setting the enabled flag so that focus can be shown during this (modal) dialog; ShowDialog makes it visible
 					aliasDialog.Enabled = true; 
 					if(aliasDialog.ShowDialog() == DialogResult.OK){
 						int index2 = aliasDialog.getSelectedIndex();
