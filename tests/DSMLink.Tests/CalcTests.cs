@@ -57,6 +57,17 @@ namespace DSMLink.Tests
 			Assert.Equal("bar", calc.getUnits());
 			SetUnits(CalcProps.ALTITUDE_FEET_PROPNAME, "0");
 			SetUnits(CalcProps.PRESSURE_UNITS_PROPNAME, CalcProps.PRESSURE_UNITS_PSI_VALUE);
+			// the Greddy 52mm gauge reads gauge pressure
+			Assert.Equal(20.06f, Calc(new Greddy52mmBoostCalc(), new[] { "GreddyBoost52" }, 120), 2);
+		}
+
+		[Fact]
+		public void CompandedKnockHoldsItsLastKnockWithinAPassOnly()
+		{
+			CompandedKnockLCalc calc = new CompandedKnockLCalc("RawKnock1");
+			Assert.Equal(5f, Calc(calc, new[] { "RawKnock1" }, 20));
+			Assert.Equal(5f, calc.next(new float[] { 0, 0 }));
+			Assert.Equal(0f, Calc(calc, new[] { "RawKnock1" }, 0));
 		}
 
 		[Fact]

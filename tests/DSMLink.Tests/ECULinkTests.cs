@@ -42,6 +42,13 @@ namespace DSMLink.Tests
 			Assert.Equal(new int[] { 25, 45 }, standIn.Ecu.getTable(ECU.KNOCK_V1_CAPABILITY_ID));
 			int[] rpm = ecu.getRPMTable();
 			Assert.Equal(new int[] { 848, 6996, 4002, 5000, 0, 0 }, rpm);
+			// an array edited after its write is written again
+			rpm[3] = 5500;
+			ecu.setRPMTable(rpm);
+			rpm[3] = 6000;
+			ecu.setRPMTable(rpm);
+			ecu.resetCacheTables();
+			Assert.Equal(6000, ecu.getRPMTable()[3]);
 			Assert.Throws<NotSupportedException>(() => ecu.checkWriteCapability(ECU.FAN_CONTROL_V1_CAPABILITY_MASK));
 		}
 
@@ -50,6 +57,7 @@ namespace DSMLink.Tests
 		{
 			Dataset ds = Dataset.getInstance();
 			string file = Setup.TempFile("capture.dat");
+			new ECUMap();	// a map made later keeps the known locations
 			ds.startCapture(file);
 			Assert.True(ecu.isStreaming());
 			Thread.Sleep(1000);

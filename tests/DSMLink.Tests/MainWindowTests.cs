@@ -56,6 +56,26 @@ namespace DSMLink.Tests
 			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
 		}
 
+		/// <summary>Clicks the graph x pixels left of its right edge, as a user does; returns the slider's value after.</summary>
+		static int ClickGraph(int x)
+		{
+			return UI.Do(() =>
+			{
+				Control graph = Graph();
+				typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(graph, new object[] { new MouseEventArgs(MouseButtons.Left, 1, graph.Width - x, 10, 0) });
+				return ((TrackBar)graph.Parent.Controls[0].Controls[0]).Value;
+			});
+		}
+
+		static drarono.gui.graph.Graph Graph()
+		{
+			foreach (Control c in main.Controls)
+				if (c is drarono.gui.GraphPanel)
+					return (drarono.gui.graph.Graph)c.Controls[1];
+			return null;
+		}
+
 		[Fact]
 		public void TheStartBuildsTheMainWindowAfterAskingTheEcuType()
 		{
@@ -92,6 +112,8 @@ namespace DSMLink.Tests
 			UI.Menu(main, "Stream", "Stream On");
 			Assert.True(UI.WaitFor(() => ecu.isStreaming() && blocks.Count > 3 && blocks[blocks.Count - 1] != captured));
 			Assert.Equal("RawMPR", ds.getTOC().getVals()[0]);
+			// a click on the graph selects a streamed block
+			Assert.InRange(ClickGraph(60), 0, blocks.Count - 1);
 			UI.Menu(main, "Stream", "Stream Off");
 			Assert.True(UI.WaitFor(() => !ecu.isStreaming() && main.Enabled));
 		}
@@ -140,6 +162,11 @@ namespace DSMLink.Tests
 			Assert.True(UI.WaitFor(() => ds.hasData()));
 			Assert.Equal(file, ds.getFilename());
 			Assert.Equal(new string[] { "RawMPR", "LatestSpeed" }, ds.getTOC().getVals());
+
+			// a click on the graph right of the last point selects the last block, under a marker that shows
+			Assert.Equal(1, ClickGraph(1));
+			UI.Do(() => Graph().GraphBackground = System.Drawing.Color.Black);
+			Assert.Equal(System.Drawing.Color.White.ToArgb(), Graph().markerColor.ToArgb());
 
 			UI.Menu(main, "File", "Close");
 			Assert.True(UI.WaitFor(() => !ds.hasData()));

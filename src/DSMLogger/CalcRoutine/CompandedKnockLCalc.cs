@@ -28,7 +28,7 @@ namespace drarono.data.Calcroutines
 
         override protected void doPreloopReset()
         {
-            // nothing needed
+            savedKnock = 0;
         }
 
         override public float next(float[] vals)

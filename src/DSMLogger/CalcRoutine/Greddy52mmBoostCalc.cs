@@ -24,7 +24,7 @@ namespace drarono.data.Calcroutines
         public override float next(float[] vals)
         {
             float psig = vals[ind] * 0.22139196f - 6.507f;
-            return convertPSIAToUnits(psig);
+            return convertPSIGToUnits(psig);
         }
         public override System.String[] getReqLocs(int ecuid)
         {

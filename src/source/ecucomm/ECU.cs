@@ -1149,7 +1149,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setRPMTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1272,7 +1272,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setDashTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1367,7 +1367,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setTPSTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1443,7 +1443,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setKnockTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1556,7 +1556,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setN2OTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1627,7 +1627,7 @@ namespace drarono.ecucomm
 			try
 			{
 				_setALSTable(newTable);
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{
@@ -1749,7 +1749,7 @@ namespace drarono.ecucomm
 					if((newTable[2] & 128) == 128)
 						newTable[2] = 0;
 				}
-				valToCache = newTable;
+				valToCache = makeCopy(newTable);
 			}
 			finally
 			{

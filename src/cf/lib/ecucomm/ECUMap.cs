@@ -142,6 +142,7 @@ namespace drarono.ecucomm
 
 		public ECUMap()
 		{
+			if(initialized) return; // the static tables are already set up
 			oldNameMap = new Hashtable();
 			locsByName = new Hashtable();
 			locsByAddress = new Hashtable();

@@ -19,7 +19,7 @@ namespace drarono.gui.graph
 					//make the marker can contrast with bg
 					int col = bgColor.ToArgb() & 0xffffff;
 					col = col ^ 0xffffff;
-					markerColor = Color.FromArgb(col);
+					markerColor = Color.FromArgb(255, Color.FromArgb(col));
 				}
 			}
 			

@@ -441,7 +441,7 @@ namespace drarono.gui {
 				int retInd = 0;
 				
 				if (firstInd < 0) return;
-				bool isSet = true;
+				bool isSet = false;
 				for (int i=firstInd; i<lastInd; i++) {
 					float[] floatPair = (float[])elems[i];
 					float x2 = floatPair[0];
@@ -453,6 +453,7 @@ namespace drarono.gui {
 				}
 				if (! isSet) retInd = lastInd;
 				
+				timeSlider.Maximum = elems.Count - 1;	// the slider also spans the blocks streamed since its reset
 				timeSlider.Value = retInd;
 				GraphArea.setGraphPosition(retInd, 0.5f);
 				GraphArea.setXOff(xo);
