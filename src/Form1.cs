@@ -8,8 +8,6 @@ using System.Windows.Forms;
 
 using System.Threading;
 using System.IO;
-using C1.CF;
-using C1.CF.Zip;
 
 using drarono.gui;
 using drarono.data;

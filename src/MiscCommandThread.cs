@@ -3,7 +3,6 @@ using System.Threading;
 using System.Xml.Serialization;
 using drarono.data;
 using drarono.ecucomm;
-using drarono.io;
 using drarono.gui;
 using System.Windows.Forms;
 

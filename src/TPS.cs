@@ -6,7 +6,6 @@ using System.Collections;
 
 using drarono.data;
 using drarono.ecucomm;
-using drarono.io;
 using drarono.gui;
 
 namespace drarono

@@ -7,9 +7,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace C1.CF {}
-namespace C1.CF.Zip {}
-
 namespace C1.Win.C1FlexGrid
 {
 	public enum AllowDraggingEnum { None }

@@ -1,5 +1,4 @@
 using System;
-using drarono.desc;
 namespace drarono.data.Calcroutines
 {
 	

@@ -1,6 +1,5 @@
 using System;
 using drarono.ecucomm;
-using drarono.desc;
 
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using drarono.ecucomm;
-using drarono.desc;
 
 
 

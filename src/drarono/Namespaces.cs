@@ -1,3 +1,0 @@
-// Namespaces that files import and take nothing from.
-namespace drarono.desc {}
-namespace drarono.io {}
