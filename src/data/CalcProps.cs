@@ -148,19 +148,19 @@ namespace drarono.data
 		public static int getIntProperty(string name, int defaultValue)
 		{
 			string value1 = getProperty(name);
-			int value_Renamed = defaultValue;
+			int value = defaultValue;
 			if (value1 != null)
 			{
 				try
 				{
-					value_Renamed = Convert.ToInt32(value1);
+					value = Convert.ToInt32(value1);
 				}
 				catch (System.Exception)
 				{
 				}
 			}
 				
-			return value_Renamed;
+			return value;
 		}
 		
 		public static float getFloatProperty(string name)
@@ -171,18 +171,18 @@ namespace drarono.data
 		public static float getFloatProperty(string name, float defaultValue)
 		{
 			string value1 = getProperty(name);
-			float value_Renamed = defaultValue;
+			float value = defaultValue;
 			if (!((object) value1 == null))
 			{
 				try
 				{
-					value_Renamed = Convert.ToSingle(value1);
+					value = Convert.ToSingle(value1);
 				}
 				catch (System.Exception)
 				{
 				}
 			}
-			return value_Renamed;
+			return value;
 		}
 		
 		public static bool getBooleanProperty(string name, bool defaultVal)
@@ -225,19 +225,19 @@ namespace drarono.data
 		}
 		
 
-		public static void loadDatalogProps(BinaryReader is_Renamed)
+		public static void loadDatalogProps(BinaryReader reader)
 		{
 			lock (typeof(CalcProps))
 			{
-				int is_magicNum = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				int version = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
+				int is_magicNum = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int version = Dataset.ConvertIndeanInt(reader.ReadInt32());
 				
 				clearLoadedProps();
 				
 				while (true)
 				{
-					string key = Dataset.readUTF(is_Renamed);
-					string value1 = Dataset.readUTF(is_Renamed);
+					string key = Dataset.readUTF(reader);
+					string value1 = Dataset.readUTF(reader);
 					
 					if (key.ToUpper().Equals(PROPS_DONE_MARKER_TEXT.ToUpper()))
 					{

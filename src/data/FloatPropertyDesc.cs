@@ -220,9 +220,9 @@ namespace drarono.data
 
 
 
-        public void setPropValue( System.String value_Renamed, bool retainLocally )
+        public void setPropValue( System.String value, bool retainLocally )
         {
-            data.CalcProps.SetProperty( PropName, value_Renamed, retainLocally );
+            data.CalcProps.SetProperty( PropName, value, retainLocally );
         }
 
 

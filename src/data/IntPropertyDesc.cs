@@ -218,9 +218,9 @@ namespace drarono.data
 
 
 
-		public virtual void  setPropValue(System.String value_Renamed, bool retainLocally)
+		public virtual void  setPropValue(System.String value, bool retainLocally)
 		{
-			data.CalcProps.SetProperty(PropName, value_Renamed, retainLocally);
+			data.CalcProps.SetProperty(PropName, value, retainLocally);
 		}
 
 

@@ -756,13 +756,13 @@ namespace drarono.ecucomm
 				if (newTable.Length != N2O_V2_CAPABILITY_ID)
 					throw new System.IO.IOException("Internal error: invalid fuel table");
 				
-				ArrayList out_Renamed = new ArrayList(19);
-				out_Renamed.Add((System.Int32) 128);
+				ArrayList locs = new ArrayList(19);
+				locs.Add((System.Int32) 128);
 				for (int i = 0; i < 16; i++)
-					out_Renamed.Add((System.Int32) (newTable[i] + 128));
-				out_Renamed.Add((System.Int32) newTable[16]);
-				out_Renamed.Add((System.Int32) newTable[17]);
-				setLocs(fuelTblAddr, out_Renamed);
+					locs.Add((System.Int32) (newTable[i] + 128));
+				locs.Add((System.Int32) newTable[16]);
+				locs.Add((System.Int32) newTable[17]);
+				setLocs(fuelTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Fuel Table");
@@ -835,11 +835,11 @@ namespace drarono.ecucomm
 				if (newTable.Length != 16)
 					throw new System.IO.IOException("Internal error: invalid ignAdv table");
 				
-				ArrayList out_Renamed = new ArrayList(17);
-				out_Renamed.Add((System.Int32) 128);
+				ArrayList locs = new ArrayList(17);
+				locs.Add((System.Int32) 128);
 				for (int i = 0; i < 16; i++)
-					out_Renamed.Add((System.Int32) (newTable[i] + 128));
-				setLocs(ignAdvTblAddr, out_Renamed);
+					locs.Add((System.Int32) (newTable[i] + 128));
+				setLocs(ignAdvTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Ignition Advance Table");
@@ -897,18 +897,18 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & MAF_COMP_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(mafCompTblAddr, 9);
+				ArrayList locs = getLocs(mafCompTblAddr, 9);
 				values = new int[9];
 				for (int i = 0; i < 9; i++)
-					values[i] = ((int) out_Renamed[i]) - 128;
+					values[i] = ((int) locs[i]) - 128;
 			}
 			else if ((capabilities & MAF_COMP_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(mafCompTblAddr, 10);
+				ArrayList locs = getLocs(mafCompTblAddr, 10);
 				values = new int[10];
 				for (int i = 0; i < 9; i++)
-					values[i] = ((int) out_Renamed[i]) - 128;
-				values[9] = (int) out_Renamed[9];
+					values[i] = ((int) locs[i]) - 128;
+				values[9] = (int) locs[9];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: MAF Comp Table");
@@ -923,21 +923,21 @@ namespace drarono.ecucomm
 				if (newTable.Length != 9)
 					throw new System.IO.IOException("Internal error: invalid MAF Comp table");
 				
-				ArrayList out_Renamed = new ArrayList(9);
+				ArrayList locs = new ArrayList(9);
 				for (int i = 0; i < 9; i++)
-					out_Renamed.Add((System.Int32) (newTable[i] + 128));
-				setLocs(mafCompTblAddr, out_Renamed);
+					locs.Add((System.Int32) (newTable[i] + 128));
+				setLocs(mafCompTblAddr, locs);
 			}
 			else if ((capabilities & MAF_COMP_V2_CAPABILITY_MASK) != 0)
 			{
 				if (newTable.Length != 10)
 					throw new System.IO.IOException("Internal error: invalid MAF Comp table");
 				
-				ArrayList out_Renamed = new ArrayList(10);
+				ArrayList locs = new ArrayList(10);
 				for (int i = 0; i < 9; i++)
-					out_Renamed.Add((System.Int32) (newTable[i] + 128));
-				out_Renamed.Add((System.Int32) newTable[9]);
-				setLocs(mafCompTblAddr, out_Renamed);
+					locs.Add((System.Int32) (newTable[i] + 128));
+				locs.Add((System.Int32) newTable[9]);
+				setLocs(mafCompTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: MAF Comp Table");
@@ -991,13 +991,13 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & SPEED_DENSITY_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(sdTblAddr, 20);
+				ArrayList locs = getLocs(sdTblAddr, 20);
 				values = new int[20];
 				int i = 0;
 				for (; i < 17; i++)
-					values[i] = ((int) out_Renamed[i]) - 128;
+					values[i] = ((int) locs[i]) - 128;
 				for (; i < 20; i++)
-					values[i] = (int) out_Renamed[i];
+					values[i] = (int) locs[i];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: SD Table");
@@ -1012,13 +1012,13 @@ namespace drarono.ecucomm
 				if (newTable.Length != 20)
 					throw new System.IO.IOException("Internal error: invalid SD table");
 				
-				ArrayList out_Renamed = new ArrayList(20);
+				ArrayList locs = new ArrayList(20);
 				int i = 0;
 				for (; i < 17; i++)
-					out_Renamed.Add((System.Int32) (newTable[i] + 128));
+					locs.Add((System.Int32) (newTable[i] + 128));
 				for (; i < 20; i++)
-					out_Renamed.Add((System.Int32) newTable[i]);
-				setLocs(sdTblAddr, out_Renamed);
+					locs.Add((System.Int32) newTable[i]);
+				setLocs(sdTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: SD Table");
@@ -1164,25 +1164,25 @@ namespace drarono.ecucomm
 			int[] srcTable = null;
 			if ((capabilities & RPM_CONTROL_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(rpmTblAddr, 5);
+				ArrayList locs = getLocs(rpmTblAddr, 5);
 				srcTable = new int[3];
-				srcTable[0] = (int) out_Renamed[0];
-				srcTable[1] = (int) out_Renamed[1] * 256 + (int) out_Renamed[2];
-				srcTable[2] = (int) out_Renamed[3] * 256 + (int) out_Renamed[4];
+				srcTable[0] = (int) locs[0];
+				srcTable[1] = (int) locs[1] * 256 + (int) locs[2];
+				srcTable[2] = (int) locs[3] * 256 + (int) locs[4];
 				srcTable[0] = srcTable[0] * 8;
 				srcTable[1] = (int) (3750000f / srcTable[1]);
 				srcTable[2] = (int) (3750000f / srcTable[2]);
 			}
 			else if ((capabilities & RPM_CONTROL_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(rpmTblAddr, 9);
+				ArrayList locs = getLocs(rpmTblAddr, 9);
 				srcTable = new int[6];
-				srcTable[0] = (int) out_Renamed[0];
-				srcTable[1] = (int) out_Renamed[1] * 256 + (int) out_Renamed[2];
-				srcTable[2] = (int) out_Renamed[3] * 256 + (int) out_Renamed[4];
-				srcTable[3] = (int) out_Renamed[5] * 256 + (int) out_Renamed[6];
-				srcTable[4] = (int) out_Renamed[7];
-				srcTable[5] = (int) out_Renamed[8];
+				srcTable[0] = (int) locs[0];
+				srcTable[1] = (int) locs[1] * 256 + (int) locs[2];
+				srcTable[2] = (int) locs[3] * 256 + (int) locs[4];
+				srcTable[3] = (int) locs[5] * 256 + (int) locs[6];
+				srcTable[4] = (int) locs[7];
+				srcTable[5] = (int) locs[8];
 				srcTable[0] = srcTable[0] * 8;
 				srcTable[1] = (int) (3750000f / srcTable[1] + 0.5f);
 				srcTable[2] = (int) (3750000f / srcTable[2] + 0.5f);
@@ -1203,14 +1203,14 @@ namespace drarono.ecucomm
 				memStrct[1] = (int) (3750000f / srcTable[1]);
 				memStrct[2] = (int) (3750000f / srcTable[2]);
 				
-				ArrayList out_Renamed = new ArrayList(5);
-				out_Renamed.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
-				out_Renamed.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
-				out_Renamed.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
+				ArrayList locs = new ArrayList(5);
+				locs.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
+				locs.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
+				locs.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
 				
-				setLocs(rpmTblAddr, out_Renamed);
+				setLocs(rpmTblAddr, locs);
 			}
 			else if ((capabilities & RPM_CONTROL_V2_CAPABILITY_MASK) != 0)
 			{
@@ -1222,18 +1222,18 @@ namespace drarono.ecucomm
 				memStrct[4] = srcTable[4];
 				memStrct[5] = srcTable[5];
 				
-				ArrayList out_Renamed = new ArrayList(8);
-				out_Renamed.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
-				out_Renamed.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
-				out_Renamed.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((memStrct[3] & 65280), 8));
-				out_Renamed.Add((System.Int32) (memStrct[3] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (memStrct[4] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (memStrct[5] & Byte.MaxValue));
+				ArrayList locs = new ArrayList(8);
+				locs.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
+				locs.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
+				locs.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((memStrct[3] & 65280), 8));
+				locs.Add((System.Int32) (memStrct[3] & Byte.MaxValue));
+				locs.Add((System.Int32) (memStrct[4] & Byte.MaxValue));
+				locs.Add((System.Int32) (memStrct[5] & Byte.MaxValue));
 				
-				setLocs(rpmTblAddr, out_Renamed);
+				setLocs(rpmTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: RPM Table");
@@ -1287,14 +1287,14 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & DASH_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(dashTblAddr, 8);
+				ArrayList locs = getLocs(dashTblAddr, 8);
 				values = new int[6];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1] * 256 + (int) out_Renamed[2];
-				values[2] = (int) out_Renamed[3] * 256 + (int) out_Renamed[4];
-				values[3] = (int) out_Renamed[5];
-				values[4] = (int) out_Renamed[6];
-				values[5] = (int) out_Renamed[7];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1] * 256 + (int) locs[2];
+				values[2] = (int) locs[3] * 256 + (int) locs[4];
+				values[3] = (int) locs[5];
+				values[4] = (int) locs[6];
+				values[5] = (int) locs[7];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Dash Table");
@@ -1306,16 +1306,16 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & DASH_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(8);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((srcTable[1] & 65280), 8));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) URShift((srcTable[2] & 65280), 8));
-				out_Renamed.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				setLocs(dashTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(8);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((srcTable[1] & 65280), 8));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((System.Int32) URShift((srcTable[2] & 65280), 8));
+				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				setLocs(dashTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Dash Table");
@@ -1382,13 +1382,13 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & TPS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(tpsTblAddr, 3);
+				ArrayList locs = getLocs(tpsTblAddr, 3);
 				values = new int[3];
-				values[0] = (int) out_Renamed[0];
+				values[0] = (int) locs[0];
 				if (values[0] > 127) values[0] -= 256;
 				values[0] = 0 - values[0];
-				values[1] = ((int) out_Renamed[1]) - 128; //gets rid of sign bit
-				values[2] = (int) out_Renamed[2];
+				values[1] = ((int) locs[1]) - 128; //gets rid of sign bit
+				values[2] = (int) locs[2];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: TPS Table");
@@ -1400,11 +1400,11 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & TPS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(3);
-				out_Renamed.Add((System.Int32) ((0 - srcTable[0]) & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) ((srcTable[1] + 128) & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				setLocs(tpsTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(3);
+				locs.Add((System.Int32) ((0 - srcTable[0]) & Byte.MaxValue));
+				locs.Add((System.Int32) ((srcTable[1] + 128) & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				setLocs(tpsTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: TPS Table");
@@ -1458,10 +1458,10 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & KNOCK_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(knockTblAddr, 2);
+				ArrayList locs = getLocs(knockTblAddr, 2);
 				values = new int[2];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Knock Table");
@@ -1473,10 +1473,10 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & KNOCK_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(2);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				setLocs(knockTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(2);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				setLocs(knockTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Knock Table");
@@ -1520,26 +1520,26 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & N2O_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(n2oTblAddr, 6);
+				ArrayList locs = getLocs(n2oTblAddr, 6);
 				values = new int[6];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
-				values[2] = (int) out_Renamed[2];
-				values[3] = (int) out_Renamed[3];
-				values[4] = (int) out_Renamed[4];
-				values[5] = (int) out_Renamed[5];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
+				values[2] = (int) locs[2];
+				values[3] = (int) locs[3];
+				values[4] = (int) locs[4];
+				values[5] = (int) locs[5];
 			}
 			else if ((capabilities & N2O_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(n2oTblAddr, 7);
+				ArrayList locs = getLocs(n2oTblAddr, 7);
 				values = new int[7];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
-				values[2] = (int) out_Renamed[2];
-				values[3] = (int) out_Renamed[3];
-				values[4] = (int) out_Renamed[4];
-				values[5] = (int) out_Renamed[5];
-				values[6] = (int) out_Renamed[6];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
+				values[2] = (int) locs[2];
+				values[3] = (int) locs[3];
+				values[4] = (int) locs[4];
+				values[5] = (int) locs[5];
+				values[6] = (int) locs[6];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: N2O Table");
@@ -1569,26 +1569,26 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & N2O_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(6);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				setLocs(n2oTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(6);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				setLocs(n2oTblAddr, locs);
 			}
 			else if ((capabilities & N2O_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(7);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
-				setLocs(n2oTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(7);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
+				setLocs(n2oTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: N2O Table");
@@ -1642,15 +1642,15 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & ALS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(alsTblAddr, 7);
+				ArrayList locs = getLocs(alsTblAddr, 7);
 				values = new int[7];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
-				values[2] = ((int) out_Renamed[2]) - 128; //gets rid of sign bit
-				values[3] = (int) out_Renamed[3];
-				values[4] = (int) out_Renamed[4];
-				values[5] = (int) out_Renamed[5];
-				values[6] = (int) out_Renamed[6];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
+				values[2] = ((int) locs[2]) - 128; //gets rid of sign bit
+				values[3] = (int) locs[3];
+				values[4] = (int) locs[4];
+				values[5] = (int) locs[5];
+				values[6] = (int) locs[6];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: ALS Table");
@@ -1662,15 +1662,15 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & ALS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(7);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) ((srcTable[2] + 128) & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
-				setLocs(alsTblAddr, out_Renamed);
+				ArrayList locs = new ArrayList(7);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((System.Int32) ((srcTable[2] + 128) & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
+				setLocs(alsTblAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: ALS Table");
@@ -1763,19 +1763,19 @@ namespace drarono.ecucomm
 			int[] values = null;
 			if ((capabilities & MISC_TOOLS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(miscToolsAddr, 2);
+				ArrayList locs = getLocs(miscToolsAddr, 2);
 				values = new int[2];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
 				
 			}
 			else if ((capabilities & MISC_TOOLS_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = getLocs(miscToolsAddr, 3);
+				ArrayList locs = getLocs(miscToolsAddr, 3);
 				values = new int[3];
-				values[0] = (int) out_Renamed[0];
-				values[1] = (int) out_Renamed[1];
-				values[2] = (int) out_Renamed[2];
+				values[0] = (int) locs[0];
+				values[1] = (int) locs[1];
+				values[2] = (int) locs[2];
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Misc Tools");
@@ -1786,18 +1786,18 @@ namespace drarono.ecucomm
 			setOnline(true);
 			if ((capabilities & MISC_TOOLS_V1_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(2);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				setLocs(miscToolsAddr, out_Renamed);
+				ArrayList locs = new ArrayList(2);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				setLocs(miscToolsAddr, locs);
 			}
 			else if ((capabilities & MISC_TOOLS_V2_CAPABILITY_MASK) != 0)
 			{
-				ArrayList out_Renamed = new ArrayList(3);
-				out_Renamed.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				out_Renamed.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				setLocs(miscToolsAddr, out_Renamed);
+				ArrayList locs = new ArrayList(3);
+				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				setLocs(miscToolsAddr, locs);
 			}
 			else
 				throw new System.IO.IOException("Unsupported operation: Misc Tools");
@@ -1844,12 +1844,12 @@ namespace drarono.ecucomm
 			}
 		}
 		
-		public virtual void  setLoc8(int loc, int value_Renamed)
+		public virtual void  setLoc8(int loc, int value)
 		{
 			lock (this)
 			{
 				ArrayList aryVal = new ArrayList(1);
-				aryVal.Add((System.Int32) value_Renamed);
+				aryVal.Add((System.Int32) value);
 				setLocs(loc, aryVal);
 			}
 		}
@@ -1869,13 +1869,13 @@ namespace drarono.ecucomm
 					return new ArrayList();
 				
 				int len = outCmd.getLength();
-				ArrayList out_Renamed = new ArrayList(len);
+				ArrayList locs = new ArrayList(len);
 				for (int i = 0; i < len; i++)
 				{
-					out_Renamed.Add((System.Int32) outCmd.getData(i));
+					locs.Add((System.Int32) outCmd.getData(i));
 				}
 				
-				return out_Renamed;
+				return locs;
 			}
 		}
 		
@@ -1920,14 +1920,14 @@ namespace drarono.ecucomm
 				}
 				
 				int len = outCmd.getLength();
-				ArrayList out_Renamed = new ArrayList(len);
+				ArrayList locs = new ArrayList(len);
 				for (int i = 0; i < len; i++)
 				{
 					int temp = outCmd.getAddrData(i);
 					if (temp > 255) i++; //advance 1 on ref26
-					out_Renamed.Add((System.Int32) temp);
+					locs.Add((System.Int32) temp);
 				}
-				return out_Renamed;
+				return locs;
 			}
 		}
 		
@@ -1944,14 +1944,14 @@ namespace drarono.ecucomm
 					return new ArrayList();
 				
 				int len = outCmd.getLength();
-				ArrayList out_Renamed = new ArrayList(len);
+				ArrayList locs = new ArrayList(len);
 				for (int i = 0; i < len; i++)
 				{
 					int temp = outCmd.getAddrData(i);
 					if (temp > 255) i++; //advance 1 on ref26
-					out_Renamed.Add((System.Int32) temp);
+					locs.Add((System.Int32) temp);
 				}
-				return out_Renamed;
+				return locs;
 			}
 		}
 		
@@ -2019,14 +2019,14 @@ namespace drarono.ecucomm
 				if (outCmd == null)
 					return new ArrayList();
 				int length = outCmd.getLength();
-				ArrayList out_Renamed = new ArrayList((int) (length / 2));
+				ArrayList locs = new ArrayList((int) (length / 2));
 				
 				for (int i = 0; i < length; i += 2)
 				{
-					out_Renamed.Add((System.Int32) ((outCmd.getData(i) * 256) + outCmd.getData(i + 1)));
+					locs.Add((System.Int32) ((outCmd.getData(i) * 256) + outCmd.getData(i + 1)));
 				}
 				
-				return out_Renamed;
+				return locs;
 			}
 		}
 		
@@ -2243,13 +2243,13 @@ namespace drarono.ecucomm
 				return cap & mask;
 		}
 		
-		internal virtual int checkMask(int value_Renamed, int mask)
+		internal virtual int checkMask(int value, int mask)
 		{
 			int cap = capabilities;
 			if (loadedData)
 				cap = loaded_capabilities;
 			
-			if (value_Renamed == - 1)
+			if (value == - 1)
 				return 0;
 			else
 				return cap & mask;
@@ -2259,9 +2259,9 @@ namespace drarono.ecucomm
 		{
 			lock (this)
 			{
-				BinaryReader is_Renamed = new BinaryReader(new FileStream(_filename, FileMode.Open, FileAccess.Read));
-				readData(is_Renamed);
-				is_Renamed.Close();
+				BinaryReader reader = new BinaryReader(new FileStream(_filename, FileMode.Open, FileAccess.Read));
+				readData(reader);
+				reader.Close();
 			}
 		}
 
@@ -2308,7 +2308,7 @@ namespace drarono.ecucomm
 			}
 		}
 		
-		public virtual void  readData(BinaryReader is_Renamed)
+		public virtual void  readData(BinaryReader reader)
 		{
 			lock (this)
 			{
@@ -2316,7 +2316,7 @@ namespace drarono.ecucomm
 				bool hasCacheData = false;
 				try
 				{
-					hasCacheData = _readData(is_Renamed);
+					hasCacheData = _readData(reader);
 					cleanClose = true;
 				}
 				finally
@@ -2329,38 +2329,38 @@ namespace drarono.ecucomm
 				}
 			}
 		}
-		internal virtual bool _readData(BinaryReader is_Renamed)
+		internal virtual bool _readData(BinaryReader reader)
 		{
 			lock (this)
 			{
-				int mn = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				int ecuver = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				int has_data = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
+				int mn = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int ecuver = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int has_data = Dataset.ConvertIndeanInt(reader.ReadInt32());
 				
 				if (has_data == 0)
 					return false;
 				
-				int cp = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				int id = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				int sn = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
+				int cp = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int id = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int sn = Dataset.ConvertIndeanInt(reader.ReadInt32());
 				
 				loaded_versionInd = ecuver;
 				loaded_capabilities = cp;
 				loaded_ecuID = id;
 				loaded_serialNum = sn;
 				
-				cachedIgnAdvTable = readArray(is_Renamed);
-				cachedFuelTable = readArray(is_Renamed);
-				cachedMAFCompTable = readArray(is_Renamed);
-				cachedSDTable = readArray(is_Renamed);
-				cachedFanBits = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
-				cachedRPMTable = readArray(is_Renamed);
-				cachedTPSTable = readArray(is_Renamed);
-				cachedKnockTable = readArray(is_Renamed);
-				cachedN2OTable = readArray(is_Renamed);
-				cachedALSTable = readArray(is_Renamed);
-				cachedDashTable = readArray(is_Renamed);
-				cachedMiscTools = readArray(is_Renamed);
+				cachedIgnAdvTable = readArray(reader);
+				cachedFuelTable = readArray(reader);
+				cachedMAFCompTable = readArray(reader);
+				cachedSDTable = readArray(reader);
+				cachedFanBits = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				cachedRPMTable = readArray(reader);
+				cachedTPSTable = readArray(reader);
+				cachedKnockTable = readArray(reader);
+				cachedN2OTable = readArray(reader);
+				cachedALSTable = readArray(reader);
+				cachedDashTable = readArray(reader);
+				cachedMiscTools = readArray(reader);
 
 				return true;
 			}
@@ -2380,21 +2380,21 @@ namespace drarono.ecucomm
 			}
 		}
 		
-		internal static int[] readArray(BinaryReader is_Renamed)
+		internal static int[] readArray(BinaryReader reader)
 		{
-			int length = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
+			int length = Dataset.ConvertIndeanInt(reader.ReadInt32());
 			
 			if (length < 0)
 				return null;
 			
-			Stream baseStream = is_Renamed.BaseStream;
+			Stream baseStream = reader.BaseStream;
 			if (baseStream.CanSeek && ((long) length * 4) > (baseStream.Length - baseStream.Position))
 				throw new System.IO.EndOfStreamException("Invalid table length in file");
 			
 			int[] arry = new int[length];
 			for (int i = 0; i < length; i++)
 			{
-				arry[i] = Dataset.ConvertIndeanInt(is_Renamed.ReadInt32());
+				arry[i] = Dataset.ConvertIndeanInt(reader.ReadInt32());
 			}
 			return arry;
 		}

@@ -166,7 +166,7 @@ namespace DSMLink.Tests
 			// a click on the graph right of the last point selects the last block, under a marker that shows
 			Assert.Equal(1, ClickGraph(1));
 			UI.Do(() => Graph().GraphBackground = System.Drawing.Color.Black);
-			Assert.Equal(System.Drawing.Color.White.ToArgb(), Graph().markerColor.ToArgb());
+			Assert.Equal(System.Drawing.Color.White.ToArgb(), Graph().MarkerColor.ToArgb());
 
 			UI.Menu(main, "File", "Close");
 			Assert.True(UI.WaitFor(() => !ds.hasData()));

@@ -50,20 +50,20 @@ namespace drarono.data.Calcroutines
             doFarenheit = units.Equals("Farenheit (F)");
         }
 
-        protected internal virtual float convertToUnitsFromF(float value_Renamed)
+        protected internal virtual float convertToUnitsFromF(float value)
         {
             if (doFarenheit)
-                return value_Renamed;
+                return value;
             else
-                return (value_Renamed - 32) * 5 / 9;
+                return (value - 32) * 5 / 9;
         }
 
-        protected internal virtual float convertToUnitsFromC(float value_Renamed)
+        protected internal virtual float convertToUnitsFromC(float value)
         {
             if (!doFarenheit)
-                return value_Renamed;
+                return value;
             else
-                return (value_Renamed * 1.8f + 32);
+                return (value * 1.8f + 32);
         }
 
         public override bool hasPropertyEditPanels()

@@ -113,14 +113,14 @@ namespace drarono.data.Calcroutines
 
         #endregion
 		
-		private float convertMilesToUnits(float value_Renamed)
+		private float convertMilesToUnits(float value)
 		{
 			if (doMiles)
-				return value_Renamed;
+				return value;
 			
-			value_Renamed *= 1.609f;
+			value *= 1.609f;
 
-			return value_Renamed;
+			return value;
 		}
 		
 		public override System.String[] getReqLocs(int ecuid)

@@ -14,12 +14,12 @@ namespace drarono.gui.graph
 			{
 				lock (this)
 				{
-					bgColor = value;
+					BgColor = value;
 					
 					//make the marker can contrast with bg
-					int col = bgColor.ToArgb() & 0xffffff;
+					int col = BgColor.ToArgb() & 0xffffff;
 					col = col ^ 0xffffff;
-					markerColor = Color.FromArgb(255, Color.FromArgb(col));
+					MarkerColor = Color.FromArgb(255, Color.FromArgb(col));
 				}
 			}
 			
@@ -107,9 +107,9 @@ namespace drarono.gui.graph
 		internal GraphModel model;
 		
 		//background color
-		internal System.Drawing.Color bgColor_Renamed = Color.Black;
+		internal System.Drawing.Color bgColor = Color.Black;
 		//color of the markers
-		internal System.Drawing.Color markerColor_Renamed = Color.White;
+		internal System.Drawing.Color markerColor = Color.White;
 		
 		//the singleStroke is used to compare against the selected pen width so it
 		//can be set to the PenJ2d before paint
@@ -148,29 +148,29 @@ namespace drarono.gui.graph
 			model.addGraphDataListener(this);
 			this.BackColor = Color.Black;
 		}
-		internal virtual System.Drawing.Color bgColor
+		internal virtual System.Drawing.Color BgColor
 		{
 			get
 			{
-				return bgColor_Renamed;
+				return bgColor;
 			}
 			
 			set
 			{
-				bgColor_Renamed = value;
+				bgColor = value;
 			}
 			
 		}
-		internal virtual System.Drawing.Color markerColor
+		internal virtual System.Drawing.Color MarkerColor
 		{
 			get
 			{
-				return markerColor_Renamed;
+				return markerColor;
 			}
 			
 			set
 			{
-				markerColor_Renamed = value;
+				markerColor = value;
 			}
 			
 		}
@@ -191,7 +191,7 @@ namespace drarono.gui.graph
 			System.Drawing.Size dim = this.Size;
 			
 			//put a background color down
-			SupportClass.GraphicsManager.manager.SetColor(g, bgColor);
+			SupportClass.GraphicsManager.manager.SetColor(g, BgColor);
 			g.FillRectangle(SupportClass.GraphicsManager.manager.GetPaint(g), 0, 0, dim.Width, dim.Height);
 			
 			//check if model is valid
@@ -222,7 +222,7 @@ namespace drarono.gui.graph
 			//if marker is on, scale its postion and draw
 			if (markerOn && markerPos >= xOff && markerPos <= xOff + xWidth)
 			{
-				SupportClass.GraphicsManager.manager.SetColor(g, markerColor);
+				SupportClass.GraphicsManager.manager.SetColor(g, MarkerColor);
 				int elemDrawn = (int) ((markerPos - xOff) * pixelPerUnitX);
 				g.DrawLine(SupportClass.GraphicsManager.manager.GetPen(g), elemDrawn, 0, elemDrawn, dim.Height);
 			}
