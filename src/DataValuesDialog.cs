@@ -85,7 +85,7 @@ namespace drarono
 		private void InitializeComponent()
 		{
 			// Create Fonts
-			Font heading_font=new Font("Tahoma",(float) 9,FontStyle.Bold);			
+			Font heading_font=new Font("Tahoma",9F,FontStyle.Bold);			
 			System.ComponentModel.ComponentResourceManager c2 = new System.ComponentModel.ComponentResourceManager(typeof(DataValuesDialog));
             this.label1 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
@@ -419,12 +419,12 @@ namespace drarono
 		private void renameBtn_Click(System.Object sender, System.EventArgs e) 
 		{
 			String selected=(String)leftlist[leftlist.RowSel,0];
-			Object selItem=this.getSelectedGroupOrValue((String)selected);
+			Object selItem=this.getSelectedGroupOrValue(selected);
 				
 			if(selItem is String)
 			{
 				selected=(String)selItem;
-				selItem=this.getSelectedGroupOrValue((String)selected);
+				selItem=this.getSelectedGroupOrValue(selected);
 			}
 			
 			AliasGroup selGroup=(AliasGroup) selItem;

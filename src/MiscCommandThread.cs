@@ -34,7 +34,7 @@ namespace drarono
 		  miscBits = ecu.getFanControlBits();
 		  miscTools = ecu.getMiscTools();
 
-		  if ( ecu.hasReadCapability(0x22000) )
+		  if ( ecu.hasReadCapability(ECU.N2O_V2_CAPABILITY_MASK | ECU.N2O_V1_CAPABILITY_MASK) )
             n2oTable = ecu.getN2OTable();
 
 		 return true;
@@ -51,9 +51,9 @@ namespace drarono
 		    //Delete all the items base on capability
 			miscDialog.Invoke(new System.EventHandler(Capability));
    
-			if ( ecu.hasReadCapability(0x10010) ){
+			if ( ecu.hasReadCapability(ECU.MISC_TOOLS_V2_CAPABILITY_MASK | ECU.MISC_TOOLS_V1_CAPABILITY_MASK) ){
 			  miscDialog.Invoke(new System.EventHandler(SetFuelEGR));
-			  if (ecu.hasReadCapability(0x10000)) 
+			  if (ecu.hasReadCapability(ECU.MISC_TOOLS_V2_CAPABILITY_MASK)) 
 			     miscDialog.Invoke(new System.EventHandler(SetInje));
 			}
 			else
@@ -63,22 +63,22 @@ namespace drarono
 			}   
 			
 
-			if (ecu.hasReadCapability(0x8804)) 
+			if (ecu.hasReadCapability(ECU.MISC_BITS_V2_CAPABILITY_MASK | ECU.MISC_BITS_V1_CAPABILITY_MASK | ECU.FAN_CONTROL_V1_CAPABILITY_MASK)) 
 			{
-			  if( ecu.hasReadCapability(0x804) )
+			  if( ecu.hasReadCapability(ECU.MISC_BITS_V1_CAPABILITY_MASK | ECU.FAN_CONTROL_V1_CAPABILITY_MASK) )
 			  {
 			    miscDialog.Invoke(new System.EventHandler(SetFansCas));
 			  }
-			  if( ecu.hasReadCapability(0x8800) )
+			  if( ecu.hasReadCapability(ECU.MISC_BITS_V2_CAPABILITY_MASK | ECU.MISC_BITS_V1_CAPABILITY_MASK) )
 			  {
 			    miscDialog.Invoke(new System.EventHandler(SetTime));
 			  }
 
-			  if( ecu.hasReadCapability(0x8000) )
+			  if( ecu.hasReadCapability(ECU.MISC_BITS_V2_CAPABILITY_MASK) )
 			  {
 				miscDialog.Invoke(new System.EventHandler(SetInvertCLutch));
 			  }
-			  if( ecu.hasReadCapability(0x22000) )
+			  if( ecu.hasReadCapability(ECU.N2O_V2_CAPABILITY_MASK | ECU.N2O_V1_CAPABILITY_MASK) )
 			  {
 				miscDialog.Invoke(new System.EventHandler(SetFPS));
 			  }
@@ -96,29 +96,29 @@ namespace drarono
 		
 		public override void doUIupdate() {
 			ECU ecu = drarono.data.Environment.getECU();
-			if ( ecu.hasReadCapability(0x10010) ){
-			  miscTools[0] = setBits(miscTools[0], 0x2, miscDialog.getFuelPump());
-			  miscTools[0] = setBits(miscTools[0], 0x1, miscDialog.getEvap());
+			if ( ecu.hasReadCapability(ECU.MISC_TOOLS_V2_CAPABILITY_MASK | ECU.MISC_TOOLS_V1_CAPABILITY_MASK) ){
+			  miscTools[0] = setBits(miscTools[0], ECU.FUEL_PUMP_MISC_MASK, miscDialog.getFuelPump());
+			  miscTools[0] = setBits(miscTools[0], ECU.EVAP_SOLENOID_MISC_MASK, miscDialog.getEvap());
 			  miscTools[0] = setBits(miscTools[0], 0x10, miscDialog.getEGR());
-			  miscTools[0] = setBits(miscTools[0], 0x4, miscDialog.getFPR());
-			  miscTools[0] = setBits(miscTools[0], 0x20, miscDialog.getBCS());
-			  if (ecu.hasReadCapability(0x10000))
+			  miscTools[0] = setBits(miscTools[0], ECU.FPR_SOLENOID_MISC_MASK, miscDialog.getFPR());
+			  miscTools[0] = setBits(miscTools[0], ECU.WG_SOLENOID_MISC_MASK, miscDialog.getBCS());
+			  if (ecu.hasReadCapability(ECU.MISC_TOOLS_V2_CAPABILITY_MASK))
 			    miscTools[2] = miscDialog.getInjMask();
 			}
-			if( ecu.hasReadCapability(0x804) )
+			if( ecu.hasReadCapability(ECU.MISC_BITS_V1_CAPABILITY_MASK | ECU.FAN_CONTROL_V1_CAPABILITY_MASK) )
 			{
 			  miscBits = setBits(miscBits, 0x3, miscDialog.getFans());
 			  miscBits = setBits(miscBits, 0x80, miscDialog.getInvertCAS());
 			}
-			if( ecu.hasReadCapability(0x8800) )
+			if( ecu.hasReadCapability(ECU.MISC_BITS_V2_CAPABILITY_MASK | ECU.MISC_BITS_V1_CAPABILITY_MASK) )
 			{
 			  miscBits = setBits(miscBits, 0x20, miscDialog.getBaseTiming());
 			  miscBits = setBits(miscBits, 0x10, miscDialog.getDiagPin());
 			  miscBits = setBits(miscBits, 0x8, miscDialog.getIATBaro());
 			}
-			if( ecu.hasReadCapability(0x8000) )
+			if( ecu.hasReadCapability(ECU.MISC_BITS_V2_CAPABILITY_MASK) )
 			  miscBits = setBits(miscBits, 0x1, miscDialog.getInvertClutch());
-			if( ecu.hasReadCapability(0x22000) )
+			if( ecu.hasReadCapability(ECU.N2O_V2_CAPABILITY_MASK | ECU.N2O_V1_CAPABILITY_MASK) )
 			  n2oTable[5] = setBits(n2oTable[5], 0x40, miscDialog.getFPS());
 		}
 
@@ -175,11 +175,11 @@ namespace drarono
 		}
 		private void SetFuelEGR(object o, System.EventArgs e) 
 		{
-		    miscDialog.setFuelPump((miscTools[0] & 0x2)!= 0);
-		    miscDialog.setEvap((miscTools[0] & 0x1)!= 0);
+		    miscDialog.setFuelPump((miscTools[0] & ECU.FUEL_PUMP_MISC_MASK)!= 0);
+		    miscDialog.setEvap((miscTools[0] & ECU.EVAP_SOLENOID_MISC_MASK)!= 0);
 		    miscDialog.setEGR((miscTools[0] & 0x10)!= 0);
-		    miscDialog.setFPR((miscTools[0] & 0x4)!= 0);
-		    miscDialog.setBCS((miscTools[0] & 0x20)!= 0);
+		    miscDialog.setFPR((miscTools[0] & ECU.FPR_SOLENOID_MISC_MASK)!= 0);
+		    miscDialog.setBCS((miscTools[0] & ECU.WG_SOLENOID_MISC_MASK)!= 0);
 		}
 
 		private void SetInje(object o, System.EventArgs e) 

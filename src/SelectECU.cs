@@ -428,7 +428,7 @@ namespace drarono
       public void setCapability()
       {
          ECU ecu = drarono.data.Environment.getECU();
-         doV2Stuff = ecu.hasReadCapability(131072, false);
+         doV2Stuff = ecu.hasReadCapability(ECU.N2O_V2_CAPABILITY_MASK, false);
 
          if (doV2Stuff)
          {

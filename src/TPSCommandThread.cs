@@ -37,7 +37,7 @@ namespace drarono
 				parentFrame = tpsDialog;
 				parentFrame = tpsDialog;
 			}
-			if (Environment.getECU().hasReadCapability(1024))
+			if (Environment.getECU().hasReadCapability(drarono.ecucomm.ECU.TPS_V1_CAPABILITY_MASK))
 			{
 				tpsDialog.Invoke(new EventHandler(this.DataUpdate));
 			}
@@ -52,7 +52,7 @@ namespace drarono
 
 		public  override void doUIupdate()
 		{
-			if (Environment.getECU().hasReadCapability(1024))
+			if (Environment.getECU().hasReadCapability(drarono.ecucomm.ECU.TPS_V1_CAPABILITY_MASK))
 			{
 				tpsData[0] = tpsDialog.getTPSOffset();
 				int v_scale = tpsDialog.getTPSScale();
@@ -61,7 +61,7 @@ namespace drarono
 					calc = 0;
 				else
 					calc += 0.5f;
-				tpsData[1] = checked(((int) calc) - 128);
+				tpsData[1] = (int) calc - 128;
 				int v_flag = 0;
 				if (tpsDialog.getAdjustTPS())
 					v_flag |= 8;
@@ -123,7 +123,7 @@ namespace drarono
 				percent = 0;
 			else
 				percent += 0.5f;
-			tpsDialog.setTPSScale(checked((int) (percent)));
+			tpsDialog.setTPSScale((int) percent);
 			tpsDialog.setDisableIdle(((tpsData[2] & 2) != 0));
 			tpsDialog.setMovingIdle(((tpsData[2] & 4) != 0));
 			tpsDialog.setFakeIdle(((tpsData[2] & 1) != 0));

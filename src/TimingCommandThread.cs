@@ -47,7 +47,7 @@ namespace drarono
 			}
 
 
-			if(data.Environment.getECU().hasReadCapability(2) )
+			if(data.Environment.getECU().hasReadCapability(drarono.ecucomm.ECU.IGN_TABLE_V1_CAPABILITY_MASK) )
 			{
 				for(int i=0; i<16; i++)
 				{
@@ -75,7 +75,7 @@ namespace drarono
 		}
 		public override void doUIupdate()
 		{
-			if(data.Environment.getECU().hasReadCapability(2) )
+			if(data.Environment.getECU().hasReadCapability(drarono.ecucomm.ECU.IGN_TABLE_V1_CAPABILITY_MASK) )
 			{
 				for(int i=0; i<16; i++)
 				{

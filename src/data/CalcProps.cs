@@ -214,7 +214,7 @@ namespace drarono.data
 			{
 				string propName = (propNames.Current).ToString();
 				string propVal = writeProps.getProperty(propName);
-				if (!((object) propVal == null) & !CalcProps.personalOnlyProps.Contains(propName))
+				if (propVal != null & !CalcProps.personalOnlyProps.Contains(propName))
 				{
 					Dataset.WriteUTF(propName, os);
 					Dataset.WriteUTF(propVal, os);

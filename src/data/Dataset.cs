@@ -645,7 +645,7 @@ namespace drarono.data
 						int tmpMPR = (int)(3750000f/vals[rpmIndex]);
 						tmpMPR = tmpMPR/8+1;
 						tmpMPR = tmpMPR*8;
-						curMPR = (float)tmpMPR;
+						curMPR = tmpMPR;
 					}
 					float curRPM = 3750000f/curMPR;
 					if( vals[rpmIndex] == curRPM ) {
@@ -944,7 +944,7 @@ namespace drarono.data
 	 			if( toclocs[idx].getWidth() == 1 )
 	 				vals[idx+1] = buf[bufIdx];
 	 			else {
-	 				vals[idx+1] = (float)(buf[bufIdx]*256f+buf[bufIdx+1]);
+	 				vals[idx+1] = buf[bufIdx]*256f+buf[bufIdx+1];
 	 				bufIdx++;
 	 			}
 	 			idx++;

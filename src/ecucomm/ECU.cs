@@ -126,7 +126,7 @@ namespace drarono.ecucomm
 		protected internal int versionInd;
 		protected internal static int LATEST_VERSION_IND = 1;
     
-		protected internal static int magicNum = unchecked((int) (85132295));
+		protected internal static int magicNum = 85132295;
     
 		protected internal int capabilities;
 		protected internal int ecuID;
@@ -258,7 +258,7 @@ namespace drarono.ecucomm
 									{
 										//sleep and then retry
 										double sleepTime = ((new System.Random()).NextDouble() * 2000);
-										Thread.Sleep((int) System.Convert.ToInt16(sleepTime));
+										Thread.Sleep(System.Convert.ToInt16(sleepTime));
 									}
 									catch (System.Exception e2)
 									{
@@ -757,11 +757,11 @@ namespace drarono.ecucomm
 					throw new System.IO.IOException("Internal error: invalid fuel table");
 				
 				ArrayList locs = new ArrayList(19);
-				locs.Add((System.Int32) 128);
+				locs.Add(128);
 				for (int i = 0; i < 16; i++)
-					locs.Add((System.Int32) (newTable[i] + 128));
-				locs.Add((System.Int32) newTable[16]);
-				locs.Add((System.Int32) newTable[17]);
+					locs.Add((newTable[i] + 128));
+				locs.Add(newTable[16]);
+				locs.Add(newTable[17]);
 				setLocs(fuelTblAddr, locs);
 			}
 			else
@@ -836,9 +836,9 @@ namespace drarono.ecucomm
 					throw new System.IO.IOException("Internal error: invalid ignAdv table");
 				
 				ArrayList locs = new ArrayList(17);
-				locs.Add((System.Int32) 128);
+				locs.Add(128);
 				for (int i = 0; i < 16; i++)
-					locs.Add((System.Int32) (newTable[i] + 128));
+					locs.Add((newTable[i] + 128));
 				setLocs(ignAdvTblAddr, locs);
 			}
 			else
@@ -925,7 +925,7 @@ namespace drarono.ecucomm
 				
 				ArrayList locs = new ArrayList(9);
 				for (int i = 0; i < 9; i++)
-					locs.Add((System.Int32) (newTable[i] + 128));
+					locs.Add((newTable[i] + 128));
 				setLocs(mafCompTblAddr, locs);
 			}
 			else if ((capabilities & MAF_COMP_V2_CAPABILITY_MASK) != 0)
@@ -935,8 +935,8 @@ namespace drarono.ecucomm
 				
 				ArrayList locs = new ArrayList(10);
 				for (int i = 0; i < 9; i++)
-					locs.Add((System.Int32) (newTable[i] + 128));
-				locs.Add((System.Int32) newTable[9]);
+					locs.Add((newTable[i] + 128));
+				locs.Add(newTable[9]);
 				setLocs(mafCompTblAddr, locs);
 			}
 			else
@@ -1015,9 +1015,9 @@ namespace drarono.ecucomm
 				ArrayList locs = new ArrayList(20);
 				int i = 0;
 				for (; i < 17; i++)
-					locs.Add((System.Int32) (newTable[i] + 128));
+					locs.Add((newTable[i] + 128));
 				for (; i < 20; i++)
-					locs.Add((System.Int32) newTable[i]);
+					locs.Add(newTable[i]);
 				setLocs(sdTblAddr, locs);
 			}
 			else
@@ -1204,11 +1204,11 @@ namespace drarono.ecucomm
 				memStrct[2] = (int) (3750000f / srcTable[2]);
 				
 				ArrayList locs = new ArrayList(5);
-				locs.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
-				locs.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
-				locs.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
+				locs.Add((memStrct[0] & Byte.MaxValue));
+				locs.Add(URShift((memStrct[1] & 65280), 8));
+				locs.Add((memStrct[1] & Byte.MaxValue));
+				locs.Add(URShift((memStrct[2] & 65280), 8));
+				locs.Add((memStrct[2] & Byte.MaxValue));
 				
 				setLocs(rpmTblAddr, locs);
 			}
@@ -1223,15 +1223,15 @@ namespace drarono.ecucomm
 				memStrct[5] = srcTable[5];
 				
 				ArrayList locs = new ArrayList(8);
-				locs.Add((System.Int32) (memStrct[0] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((memStrct[1] & 65280), 8));
-				locs.Add((System.Int32) (memStrct[1] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((memStrct[2] & 65280), 8));
-				locs.Add((System.Int32) (memStrct[2] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((memStrct[3] & 65280), 8));
-				locs.Add((System.Int32) (memStrct[3] & Byte.MaxValue));
-				locs.Add((System.Int32) (memStrct[4] & Byte.MaxValue));
-				locs.Add((System.Int32) (memStrct[5] & Byte.MaxValue));
+				locs.Add((memStrct[0] & Byte.MaxValue));
+				locs.Add(URShift((memStrct[1] & 65280), 8));
+				locs.Add((memStrct[1] & Byte.MaxValue));
+				locs.Add(URShift((memStrct[2] & 65280), 8));
+				locs.Add((memStrct[2] & Byte.MaxValue));
+				locs.Add(URShift((memStrct[3] & 65280), 8));
+				locs.Add((memStrct[3] & Byte.MaxValue));
+				locs.Add((memStrct[4] & Byte.MaxValue));
+				locs.Add((memStrct[5] & Byte.MaxValue));
 				
 				setLocs(rpmTblAddr, locs);
 			}
@@ -1307,14 +1307,14 @@ namespace drarono.ecucomm
 			if ((capabilities & DASH_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(8);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((srcTable[1] & 65280), 8));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				locs.Add((System.Int32) URShift((srcTable[2] & 65280), 8));
-				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add(URShift((srcTable[1] & 65280), 8));
+				locs.Add((srcTable[1] & Byte.MaxValue));
+				locs.Add(URShift((srcTable[2] & 65280), 8));
+				locs.Add((srcTable[2] & Byte.MaxValue));
+				locs.Add((srcTable[3] & Byte.MaxValue));
+				locs.Add((srcTable[4] & Byte.MaxValue));
+				locs.Add((srcTable[5] & Byte.MaxValue));
 				setLocs(dashTblAddr, locs);
 			}
 			else
@@ -1401,9 +1401,9 @@ namespace drarono.ecucomm
 			if ((capabilities & TPS_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(3);
-				locs.Add((System.Int32) ((0 - srcTable[0]) & Byte.MaxValue));
-				locs.Add((System.Int32) ((srcTable[1] + 128) & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				locs.Add(((0 - srcTable[0]) & Byte.MaxValue));
+				locs.Add(((srcTable[1] + 128) & Byte.MaxValue));
+				locs.Add((srcTable[2] & Byte.MaxValue));
 				setLocs(tpsTblAddr, locs);
 			}
 			else
@@ -1474,8 +1474,8 @@ namespace drarono.ecucomm
 			if ((capabilities & KNOCK_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(2);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
 				setLocs(knockTblAddr, locs);
 			}
 			else
@@ -1570,24 +1570,24 @@ namespace drarono.ecucomm
 			if ((capabilities & N2O_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(6);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
+				locs.Add((srcTable[2] & Byte.MaxValue));
+				locs.Add((srcTable[3] & Byte.MaxValue));
+				locs.Add((srcTable[4] & Byte.MaxValue));
+				locs.Add((srcTable[5] & Byte.MaxValue));
 				setLocs(n2oTblAddr, locs);
 			}
 			else if ((capabilities & N2O_V2_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(7);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
+				locs.Add((srcTable[2] & Byte.MaxValue));
+				locs.Add((srcTable[3] & Byte.MaxValue));
+				locs.Add((srcTable[4] & Byte.MaxValue));
+				locs.Add((srcTable[5] & Byte.MaxValue));
+				locs.Add((srcTable[6] & Byte.MaxValue));
 				setLocs(n2oTblAddr, locs);
 			}
 			else
@@ -1663,13 +1663,13 @@ namespace drarono.ecucomm
 			if ((capabilities & ALS_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(7);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				locs.Add((System.Int32) ((srcTable[2] + 128) & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[3] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[4] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[5] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[6] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
+				locs.Add(((srcTable[2] + 128) & Byte.MaxValue));
+				locs.Add((srcTable[3] & Byte.MaxValue));
+				locs.Add((srcTable[4] & Byte.MaxValue));
+				locs.Add((srcTable[5] & Byte.MaxValue));
+				locs.Add((srcTable[6] & Byte.MaxValue));
 				setLocs(alsTblAddr, locs);
 			}
 			else
@@ -1787,16 +1787,16 @@ namespace drarono.ecucomm
 			if ((capabilities & MISC_TOOLS_V1_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(2);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
 				setLocs(miscToolsAddr, locs);
 			}
 			else if ((capabilities & MISC_TOOLS_V2_CAPABILITY_MASK) != 0)
 			{
 				ArrayList locs = new ArrayList(3);
-				locs.Add((System.Int32) (srcTable[0] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[1] & Byte.MaxValue));
-				locs.Add((System.Int32) (srcTable[2] & Byte.MaxValue));
+				locs.Add((srcTable[0] & Byte.MaxValue));
+				locs.Add((srcTable[1] & Byte.MaxValue));
+				locs.Add((srcTable[2] & Byte.MaxValue));
 				setLocs(miscToolsAddr, locs);
 			}
 			else
@@ -1838,7 +1838,7 @@ namespace drarono.ecucomm
 				System.Collections.IEnumerator e = valuesVec.GetEnumerator();
 				for (int i = 0; i < 32 && e.MoveNext(); i++)
 				{
-					inCmd.add8Bits((System.Int32) e.Current);
+					inCmd.add8Bits((int) e.Current);
 				}
 				eos.writeCmd(inCmd, true);
 			}
@@ -1849,7 +1849,7 @@ namespace drarono.ecucomm
 			lock (this)
 			{
 				ArrayList aryVal = new ArrayList(1);
-				aryVal.Add((System.Int32) value);
+				aryVal.Add(value);
 				setLocs(loc, aryVal);
 			}
 		}
@@ -1872,7 +1872,7 @@ namespace drarono.ecucomm
 				ArrayList locs = new ArrayList(len);
 				for (int i = 0; i < len; i++)
 				{
-					locs.Add((System.Int32) outCmd.getData(i));
+					locs.Add(outCmd.getData(i));
 				}
 				
 				return locs;
@@ -1900,7 +1900,7 @@ namespace drarono.ecucomm
 				System.Collections.IEnumerator e = addrsVec.GetEnumerator();
 				for (int i = 0; e.MoveNext() & i < 16; i++)
 				{
-					inCmd.addAddrBits((System.Int32) e.Current);
+					inCmd.addAddrBits((int) e.Current);
 				}
 				eos.writeCmd(inCmd, true);
 			}
@@ -1925,7 +1925,7 @@ namespace drarono.ecucomm
 				{
 					int temp = outCmd.getAddrData(i);
 					if (temp > 255) i++; //advance 1 on ref26
-					locs.Add((System.Int32) temp);
+					locs.Add(temp);
 				}
 				return locs;
 			}
@@ -1949,7 +1949,7 @@ namespace drarono.ecucomm
 				{
 					int temp = outCmd.getAddrData(i);
 					if (temp > 255) i++; //advance 1 on ref26
-					locs.Add((System.Int32) temp);
+					locs.Add(temp);
 				}
 				return locs;
 			}
@@ -2019,11 +2019,11 @@ namespace drarono.ecucomm
 				if (outCmd == null)
 					return new ArrayList();
 				int length = outCmd.getLength();
-				ArrayList locs = new ArrayList((int) (length / 2));
+				ArrayList locs = new ArrayList(length / 2);
 				
 				for (int i = 0; i < length; i += 2)
 				{
-					locs.Add((System.Int32) ((outCmd.getData(i) * 256) + outCmd.getData(i + 1)));
+					locs.Add(((outCmd.getData(i) * 256) + outCmd.getData(i + 1)));
 				}
 				
 				return locs;

@@ -48,7 +48,7 @@ namespace drarono.data.Calcroutines
 		
 		//This tries to mimic a low pass filter, but isn't exactly the same thing
 		//and has yet to have been tested in a useful way.
-		internal float decay = (float) (5)/6;
+		internal float decay = 5f / 6;
 		
 		internal float firstRatio = 3.083f;
 		internal float secondRatio = 1.684f;

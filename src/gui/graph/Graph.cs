@@ -32,7 +32,7 @@ namespace drarono.gui.graph
 			{
 				lock (this)
 				{
-					penStroke = new System.Drawing.Pen(Color.Black, (float) value);
+					penStroke = new System.Drawing.Pen(Color.Black, value);
 				}
 			}
 		}
@@ -113,7 +113,7 @@ namespace drarono.gui.graph
 		
 		//the singleStroke is used to compare against the selected pen width so it
 		//can be set to the PenJ2d before paint
-		internal System.Drawing.Pen singleStroke = new System.Drawing.Pen(Color.Black, (float) 1.0);
+		internal System.Drawing.Pen singleStroke = new System.Drawing.Pen(Color.Black, 1.0f);
 		
 		internal bool markerOn = false;
 		
