@@ -304,14 +304,14 @@ namespace drarono
       }
  
       //inputstream is kind of a pain here, so will use streamreader
-      public void load(StreamReader in1)
+      public void load(StreamReader reader)
       {
          while (true)
          {
-            String str = in1.ReadLine();//apparently there isn't a "read in newline sequence", so we'll deal with
+            String str = reader.ReadLine();//apparently there isn't a "read in newline sequence", so we'll deal with
             if (str == null)
             {
-               in1.Close();
+               reader.Close();
                return;
             }
             if (str.Length > 0)
@@ -321,7 +321,7 @@ namespace drarono
                {
                   while(continueLine(str))
                   {
-                     String nextLine = in1.ReadLine();
+                     String nextLine = reader.ReadLine();
                      if (nextLine == null) nextLine = String.Empty;
                      String loppedLine = str.Substring(0, str.Length-1);
 	     
@@ -483,11 +483,11 @@ namespace drarono
          return outBuffer.ToString();
       }
 
-      public void save(StreamWriter out1, String header)
+      public void save(StreamWriter writer, String header)
       {
          try
          {
-            store(out1, header);
+            store(writer, header);
          }
          catch (Exception)
          {

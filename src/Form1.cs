@@ -34,8 +34,8 @@ namespace drarono
 		private System.Windows.Forms.MenuItem Close;
 		private System.Windows.Forms.MenuItem Exit;
 		private System.Windows.Forms.MenuItem Display;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem Miscel;
+		private System.Windows.Forms.MenuItem ECUItem;
+		private System.Windows.Forms.MenuItem Load_save;
 		private System.Windows.Forms.MenuItem Stream;
 		private System.Windows.Forms.MenuItem Options;
 		private System.Windows.Forms.MenuItem ecu_online;
@@ -51,7 +51,7 @@ namespace drarono
 		private System.Windows.Forms.MenuItem Misc;
 		private System.Windows.Forms.MenuItem DTC;
 		private System.Windows.Forms.MenuItem menuItem25;
-		private System.Windows.Forms.MenuItem menuItem26;
+		private System.Windows.Forms.MenuItem ECU_type;
 		private System.Windows.Forms.MenuItem earlymodel;
 		private System.Windows.Forms.MenuItem latemodel;
 		private System.Windows.Forms.MenuItem menuItem37;
@@ -360,7 +360,7 @@ namespace drarono
 			this.Options.Enabled = !isStreaming;
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void Display_Click(object sender, System.EventArgs e)
 		{
 			bool isStreaming = Environment.getECU().isStreaming();
 			Values.Enabled = ! isStreaming;
@@ -447,7 +447,7 @@ namespace drarono
 		
 		
 
-		private void Miscel_Click(object sender, System.EventArgs e)
+		private void Load_save_Click(object sender, System.EventArgs e)
 		{
 			ECU ecu = Environment.getECU();
 			bool hasCache = ecu.hasCacheData();
@@ -587,7 +587,7 @@ namespace drarono
 			this.menuItem40 = new System.Windows.Forms.MenuItem();
 			this.Values = new System.Windows.Forms.MenuItem();
 			this.ScaleItem = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
+			this.ECUItem = new System.Windows.Forms.MenuItem();
 			this.ecu_online = new System.Windows.Forms.MenuItem();
 			this.timing = new System.Windows.Forms.MenuItem();
 			this.Fuel = new System.Windows.Forms.MenuItem();
@@ -601,10 +601,10 @@ namespace drarono
 			this.Misc = new System.Windows.Forms.MenuItem();
 			this.DTC = new System.Windows.Forms.MenuItem();
 			this.menuItem25 = new System.Windows.Forms.MenuItem();
-			this.menuItem26 = new System.Windows.Forms.MenuItem();
+			this.ECU_type = new System.Windows.Forms.MenuItem();
 			this.earlymodel = new System.Windows.Forms.MenuItem();
 			this.latemodel = new System.Windows.Forms.MenuItem();
-			this.Miscel = new System.Windows.Forms.MenuItem();
+			this.Load_save = new System.Windows.Forms.MenuItem();
 			this.Load_from_disk = new System.Windows.Forms.MenuItem();
 			this.Save_to_disk = new System.Windows.Forms.MenuItem();
 			this.clear_loaded_config = new System.Windows.Forms.MenuItem();
@@ -620,8 +620,8 @@ namespace drarono
 			// 
 			this.mainMenu1.MenuItems.Add(this.File);
 			this.mainMenu1.MenuItems.Add(this.Display);
-			this.mainMenu1.MenuItems.Add(this.menuItem3);
-			this.mainMenu1.MenuItems.Add(this.Miscel);
+			this.mainMenu1.MenuItems.Add(this.ECUItem);
+			this.mainMenu1.MenuItems.Add(this.Load_save);
 			this.mainMenu1.MenuItems.Add(this.Stream);
 			// 
 			// File
@@ -675,7 +675,7 @@ namespace drarono
 			this.Display.MenuItems.Add(this.Values);
 			this.Display.MenuItems.Add(this.ScaleItem);
 			this.Display.Text = "Display";
-			this.Display.Popup += new System.EventHandler(this.menuItem1_Click);			
+			this.Display.Popup += new System.EventHandler(this.Display_Click);			
 			// 
 			// Options
 			// 
@@ -710,24 +710,24 @@ namespace drarono
 			this.ScaleItem.Text = "Scale";
 			this.ScaleItem.Click +=new System.EventHandler(ScaleItem_Click);
 			// 
-			// menuItem3
+			// ECUItem
 			// 
-			this.menuItem3.MenuItems.Add(this.ecu_online);
-			this.menuItem3.MenuItems.Add(this.timing);
-			this.menuItem3.MenuItems.Add(this.Fuel);
-			this.menuItem3.MenuItems.Add(this.Airflow);
-			this.menuItem3.MenuItems.Add(this.RPMS);
-			this.menuItem3.MenuItems.Add(this.tps);
-			this.menuItem3.MenuItems.Add(this.Antilag);
-			this.menuItem3.MenuItems.Add(this.knock);
-			this.menuItem3.MenuItems.Add(this.Nitrous);
-			this.menuItem3.MenuItems.Add(this.Dash);
-			this.menuItem3.MenuItems.Add(this.Misc);
-			this.menuItem3.MenuItems.Add(this.DTC);
-			this.menuItem3.MenuItems.Add(this.menuItem25);
-			this.menuItem3.MenuItems.Add(this.menuItem26);
-			this.menuItem3.Text = "ECU";
-			this.menuItem3.Popup +=new System.EventHandler(ECU_Click);
+			this.ECUItem.MenuItems.Add(this.ecu_online);
+			this.ECUItem.MenuItems.Add(this.timing);
+			this.ECUItem.MenuItems.Add(this.Fuel);
+			this.ECUItem.MenuItems.Add(this.Airflow);
+			this.ECUItem.MenuItems.Add(this.RPMS);
+			this.ECUItem.MenuItems.Add(this.tps);
+			this.ECUItem.MenuItems.Add(this.Antilag);
+			this.ECUItem.MenuItems.Add(this.knock);
+			this.ECUItem.MenuItems.Add(this.Nitrous);
+			this.ECUItem.MenuItems.Add(this.Dash);
+			this.ECUItem.MenuItems.Add(this.Misc);
+			this.ECUItem.MenuItems.Add(this.DTC);
+			this.ECUItem.MenuItems.Add(this.menuItem25);
+			this.ECUItem.MenuItems.Add(this.ECU_type);
+			this.ECUItem.Text = "ECU";
+			this.ECUItem.Popup +=new System.EventHandler(ECU_Click);
 			// 
 			// ecu_online
 			// 
@@ -793,11 +793,11 @@ namespace drarono
 			// 
 			this.menuItem25.Text = "-";
 			// 
-			// menuItem26
+			// ECU_type
 			// 
-			this.menuItem26.MenuItems.Add(this.earlymodel);
-			this.menuItem26.MenuItems.Add(this.latemodel);
-			this.menuItem26.Text = "ECU Type";
+			this.ECU_type.MenuItems.Add(this.earlymodel);
+			this.ECU_type.MenuItems.Add(this.latemodel);
+			this.ECU_type.Text = "ECU Type";
 			// 
 			// earlymodel
 			// 
@@ -809,15 +809,15 @@ namespace drarono
 			this.latemodel.Text ="2G";
             this.latemodel.Click += new System.EventHandler(this.latemodel_Click);		
 			// 
-			// Miscel
+			// Load_save
 			// 
-			this.Miscel.MenuItems.Add(this.Load_from_disk);
-			this.Miscel.MenuItems.Add(this.Save_to_disk);
-			this.Miscel.MenuItems.Add(this.clear_loaded_config);
-			this.Miscel.MenuItems.Add(this.Load_from_ecu);
-			this.Miscel.MenuItems.Add(this.Save_to_Ecu);
-			this.Miscel.Text = "Load/Save";
-			this.Miscel.Popup += new System.EventHandler(this.Miscel_Click);
+			this.Load_save.MenuItems.Add(this.Load_from_disk);
+			this.Load_save.MenuItems.Add(this.Save_to_disk);
+			this.Load_save.MenuItems.Add(this.clear_loaded_config);
+			this.Load_save.MenuItems.Add(this.Load_from_ecu);
+			this.Load_save.MenuItems.Add(this.Save_to_Ecu);
+			this.Load_save.Text = "Load/Save";
+			this.Load_save.Popup += new System.EventHandler(this.Load_save_Click);
 			// 
 			// Load_from_disk
 			// 

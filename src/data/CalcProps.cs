@@ -202,9 +202,9 @@ namespace drarono.data
 		public static void  writeDatalogProps(BinaryWriter os)
 		{
 			// save the magic number to the file
-			os.Write(Dataset.ConvertIndeanInt(CalcProps.magicNum));
+			os.Write(Dataset.ConvertEndianInt(CalcProps.magicNum));
 			// save the version number
-			os.Write(Dataset.ConvertIndeanInt(CalcProps.LATEST_VERSION_IND));
+			os.Write(Dataset.ConvertEndianInt(CalcProps.LATEST_VERSION_IND));
 			
 			
 			Properties writeProps = ((Properties) loadedProps == null)?(Properties) userProps:(Properties) loadedProps;
@@ -229,8 +229,8 @@ namespace drarono.data
 		{
 			lock (typeof(CalcProps))
 			{
-				int is_magicNum = Dataset.ConvertIndeanInt(reader.ReadInt32());
-				int version = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int is_magicNum = Dataset.ConvertEndianInt(reader.ReadInt32());
+				int version = Dataset.ConvertEndianInt(reader.ReadInt32());
 				
 				clearLoadedProps();
 				

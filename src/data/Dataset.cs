@@ -270,12 +270,12 @@ namespace drarono.data
 	    protected void writeHeader(BinaryWriter os)
 	    {
 	    	lock( this ) {
-				os.Write(ConvertIndeanInt(magicNum));
-				os.Write(ConvertIndeanInt(versionInd));
-				os.Write(ConvertIndeanInt(sourceSerialNum));
+				os.Write(ConvertEndianInt(magicNum));
+				os.Write(ConvertEndianInt(versionInd));
+				os.Write(ConvertEndianInt(sourceSerialNum));
 				if( sourceECUID == 0 )
 					sourceECUID = Environment.ECUID_DSM_2G;
-				os.Write(ConvertIndeanInt(sourceECUID));
+				os.Write(ConvertEndianInt(sourceECUID));
 				WriteUTF(name, os);
 				WriteUTF(comment, os);
 				os.Write(ConvertEndianDouble(createTime));
@@ -294,11 +294,11 @@ namespace drarono.data
 			}
 	    }
 
-	    protected void readHeader(BinaryReader is1)
+	    protected void readHeader(BinaryReader reader)
 	    {
 	    	lock( this ) {
-				int magicTest = ConvertIndeanInt(is1.ReadInt32());
-				int fileVers = ConvertIndeanInt(is1.ReadInt32());
+				int magicTest = ConvertEndianInt(reader.ReadInt32());
+				int fileVers = ConvertEndianInt(reader.ReadInt32());
 				if( fileVers > LATEST_VERSION_IND ) {
 					throw new Exception("Unsupported file version!");
 				}
@@ -306,28 +306,28 @@ namespace drarono.data
 
 				ECU ecu = Environment.getECU();
 				if( versionInd > 2 )
-					sourceSerialNum = ConvertIndeanInt( is1.ReadInt32() );
+					sourceSerialNum = ConvertEndianInt( reader.ReadInt32() );
 				if( versionInd > 4 )
-					sourceECUID = ConvertIndeanInt( is1.ReadInt32() );
+					sourceECUID = ConvertEndianInt( reader.ReadInt32() );
 				else
 					sourceECUID = Environment.ECUID_DSM_2G;
-				name = readUTF(is1);
-				comment = readUTF(is1);
-				createTime = (long)ConvertEndianDouble(is1.ReadDouble());
+				name = readUTF(reader);
+				comment = readUTF(reader);
+				createTime = (long)ConvertEndianDouble(reader.ReadDouble());
 
-				readTOC(sourceECUID, is1);
+				readTOC(sourceECUID, reader);
 
 				// datalog props, any non-zero versions had this written for real.
 				if( versionInd > 5 )
-					CalcProps.loadDatalogProps(is1);
+					CalcProps.loadDatalogProps(reader);
 				else
 					CalcProps.resetLoadedData();
 
-				int emptyAreaSize = ConvertIndeanInt(is1.ReadInt32());
+				int emptyAreaSize = ConvertEndianInt(reader.ReadInt32());
 
 				// raw table data
 				if( versionInd > 3 ) {
-					ecu.readData(is1);
+					ecu.readData(reader);
 				}
 			}
 	    }
@@ -338,7 +338,7 @@ namespace drarono.data
 				IEnumerator e = dataBlocks.GetEnumerator();
 				while( e.MoveNext() ) {
 					float[] vals = ((Datablock)e.Current).getValues();
-					os.Write(ConvertIndeanInt(DATABLOCK_TAG));
+					os.Write(ConvertEndianInt(DATABLOCK_TAG));
 					for(int idx=0; idx < vals.Length; idx++) {
 						os.Write(ConvertEndianFloat(vals[idx]));
 					}
@@ -346,7 +346,7 @@ namespace drarono.data
 			}
 	    }
 
-	    protected void readData(BinaryReader is1)
+	    protected void readData(BinaryReader reader)
 	    {
 	    	lock( this ) {
 				try {
@@ -354,12 +354,12 @@ namespace drarono.data
 					float oldTime = 123;
 					while (true) {
 						float[] vals = new float[numVals+1];
-						int tag = ConvertIndeanInt(is1.ReadInt32());
+						int tag = ConvertEndianInt(reader.ReadInt32());
 						for(int idx=0; idx < vals.Length; idx++) {
 							if( versionInd == 1 )
-								vals[idx] = (float)ConvertEndianDouble(is1.ReadDouble());
+								vals[idx] = (float)ConvertEndianDouble(reader.ReadDouble());
 							else
-								vals[idx] = ConvertEndianFloat(is1.ReadSingle());
+								vals[idx] = ConvertEndianFloat(reader.ReadSingle());
 						}
 
 						if( vals[0] == oldTime ) {
@@ -798,21 +798,21 @@ namespace drarono.data
 		{
 			lock( this ) {
 				string[] vals = toc.getVals();
-				os.Write(ConvertIndeanInt(vals.Length));
+				os.Write(ConvertEndianInt(vals.Length));
 				for(int i=0; i < vals.Length; i++)
 					WriteUTF(vals[i], os);
 			}
 		}
 
 		/** Read the TOC from the file, and set it to the SerGood ECU. */
-		private void readTOC(int ecuid, BinaryReader is1)
+		private void readTOC(int ecuid, BinaryReader reader)
 		{
 			lock( this ) {
-				int numVals = ConvertIndeanInt(is1.ReadInt32());
+				int numVals = ConvertEndianInt(reader.ReadInt32());
 				string[] tmp = new string[numVals];
 				ArrayList baseVals = new ArrayList();
 				for(int i=0; i < tmp.Length; i++) {
-					tmp[i] = readUTF(is1);
+					tmp[i] = readUTF(reader);
 					baseVals.Add(tmp[i]);
 				}
 				ArrayList tmp2 = new ArrayList();
@@ -1038,7 +1038,7 @@ namespace drarono.data
 			if( __oss != null ) {
 				float[] vals = block.getValues();
 				try {
-					oss.Write(ConvertIndeanInt(DATABLOCK_TAG));
+					oss.Write(ConvertEndianInt(DATABLOCK_TAG));
 					for(int i=0; i < vals.Length; i++)
 						oss.Write(ConvertEndianFloat(vals[i]));
 				}
@@ -1103,7 +1103,7 @@ namespace drarono.data
 		}
 
 		/** This is brutally ugly. */
-		public static int ConvertIndeanInt(int read)
+		public static int ConvertEndianInt(int read)
 		{
 			byte[] source = BitConverter.GetBytes(read);
 			// swap the rest too, this looks like it might be an honest hack!

@@ -2279,25 +2279,25 @@ namespace drarono.ecucomm
 		{
 			lock (this)
 			{
-				os.Write(Dataset.ConvertIndeanInt(magicNum));
-				os.Write(Dataset.ConvertIndeanInt(versionInd));
+				os.Write(Dataset.ConvertEndianInt(magicNum));
+				os.Write(Dataset.ConvertEndianInt(versionInd));
 				if (!hasCacheData())
 				{
 					os.Write(0); //no cache data
 					return ;
 				}
 				else
-					os.Write(Dataset.ConvertIndeanInt(1)); //yes, has cache data
+					os.Write(Dataset.ConvertEndianInt(1)); //yes, has cache data
 				
-				os.Write(Dataset.ConvertIndeanInt(getCacheMask()));
-				os.Write(Dataset.ConvertIndeanInt(ecuID));
-				os.Write(Dataset.ConvertIndeanInt(serialNum));
+				os.Write(Dataset.ConvertEndianInt(getCacheMask()));
+				os.Write(Dataset.ConvertEndianInt(ecuID));
+				os.Write(Dataset.ConvertEndianInt(serialNum));
 				
 				writeArray(os, cachedIgnAdvTable);
 				writeArray(os, cachedFuelTable);
 				writeArray(os, cachedMAFCompTable);
 				writeArray(os, cachedSDTable);
-				os.Write(Dataset.ConvertIndeanInt(cachedFanBits));
+				os.Write(Dataset.ConvertEndianInt(cachedFanBits));
 				writeArray(os, cachedRPMTable);
 				writeArray(os, cachedTPSTable);
 				writeArray(os, cachedKnockTable);
@@ -2333,16 +2333,16 @@ namespace drarono.ecucomm
 		{
 			lock (this)
 			{
-				int mn = Dataset.ConvertIndeanInt(reader.ReadInt32());
-				int ecuver = Dataset.ConvertIndeanInt(reader.ReadInt32());
-				int has_data = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int mn = Dataset.ConvertEndianInt(reader.ReadInt32());
+				int ecuver = Dataset.ConvertEndianInt(reader.ReadInt32());
+				int has_data = Dataset.ConvertEndianInt(reader.ReadInt32());
 				
 				if (has_data == 0)
 					return false;
 				
-				int cp = Dataset.ConvertIndeanInt(reader.ReadInt32());
-				int id = Dataset.ConvertIndeanInt(reader.ReadInt32());
-				int sn = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				int cp = Dataset.ConvertEndianInt(reader.ReadInt32());
+				int id = Dataset.ConvertEndianInt(reader.ReadInt32());
+				int sn = Dataset.ConvertEndianInt(reader.ReadInt32());
 				
 				loaded_versionInd = ecuver;
 				loaded_capabilities = cp;
@@ -2353,7 +2353,7 @@ namespace drarono.ecucomm
 				cachedFuelTable = readArray(reader);
 				cachedMAFCompTable = readArray(reader);
 				cachedSDTable = readArray(reader);
-				cachedFanBits = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				cachedFanBits = Dataset.ConvertEndianInt(reader.ReadInt32());
 				cachedRPMTable = readArray(reader);
 				cachedTPSTable = readArray(reader);
 				cachedKnockTable = readArray(reader);
@@ -2370,19 +2370,19 @@ namespace drarono.ecucomm
 		{
 			if (arry == null)
 			{
-				os.Write(Dataset.ConvertIndeanInt(- 1));
+				os.Write(Dataset.ConvertEndianInt(- 1));
 				return ;
 			}
-			os.Write(Dataset.ConvertIndeanInt(arry.Length));
+			os.Write(Dataset.ConvertEndianInt(arry.Length));
 			for (int i = 0; i < arry.Length; i++)
 			{
-				os.Write(Dataset.ConvertIndeanInt(arry[i]));
+				os.Write(Dataset.ConvertEndianInt(arry[i]));
 			}
 		}
 		
 		internal static int[] readArray(BinaryReader reader)
 		{
-			int length = Dataset.ConvertIndeanInt(reader.ReadInt32());
+			int length = Dataset.ConvertEndianInt(reader.ReadInt32());
 			
 			if (length < 0)
 				return null;
@@ -2394,7 +2394,7 @@ namespace drarono.ecucomm
 			int[] arry = new int[length];
 			for (int i = 0; i < length; i++)
 			{
-				arry[i] = Dataset.ConvertIndeanInt(reader.ReadInt32());
+				arry[i] = Dataset.ConvertEndianInt(reader.ReadInt32());
 			}
 			return arry;
 		}
