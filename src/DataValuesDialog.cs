@@ -761,7 +761,7 @@ namespace drarono
 			addBtn.Enabled=!(leftlist.RowSel == -1);
 
 			Object tAS=this.getSelectedGroupOrValue(selection);
-			renameBtn.Enabled=!(tAS == null);
+			renameBtn.Enabled= tAS != null;
 		}
 
 		private void rightlist_EnterCell(object sender, System.EventArgs e)

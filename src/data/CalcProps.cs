@@ -107,7 +107,7 @@ namespace drarono.data
 				userProps.put(name, value1);
 			}
 			
-			if (!personalOnlyProps.Contains(name) & !(loadedProps == null))
+			if (!personalOnlyProps.Contains(name) & loadedProps != null)
 			
 			{
 				loadedProps.setProperty(name, value1);
@@ -172,7 +172,7 @@ namespace drarono.data
 		{
 			string value1 = getProperty(name);
 			float value = defaultValue;
-			if (!((object) value1 == null))
+			if (value1 != null)
 			{
 				try
 				{

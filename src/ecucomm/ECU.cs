@@ -589,7 +589,7 @@ namespace drarono.ecucomm
 		public virtual bool hasECUCapability(int mask)
 		{
 			setOnline(true);
-			return !((capabilities & mask) == 0); //success if non-zero
+			return (capabilities & mask) != 0; //success if non-zero
 		}
 		
 		
@@ -598,19 +598,19 @@ namespace drarono.ecucomm
 			if (!isOnline())
 				return defaultValue;
 			else
-				return !((capabilities & mask) == 0); //success if non-zero
+				return (capabilities & mask) != 0; //success if non-zero
 		}
 		
 		public virtual bool hasReadCapability(int mask)
 		{
 			if (loadedData)
 			{
-				return !((loaded_capabilities & mask) == 0); //success if non-zero			
+				return (loaded_capabilities & mask) != 0; //success if non-zero			
 			}
 			else
 			{
 				setOnline(true);
-				return !((capabilities & mask) == 0); //success if non-zero
+				return (capabilities & mask) != 0; //success if non-zero
 			}
 		}
 		
@@ -618,7 +618,7 @@ namespace drarono.ecucomm
 		{
 			if (loadedData)
 			{
-				return !((loaded_capabilities & mask) == 0); //success if non-zero			
+				return (loaded_capabilities & mask) != 0; //success if non-zero			
 			}
 			else
 			{
@@ -675,7 +675,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasFuelTable()
 		{
-			return isOpen() & (!((capabilities & FUEL_TABLE_V1_CAPABILITY_MASK) == 0));
+			return isOpen() & ((capabilities & FUEL_TABLE_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getFuelTable()
@@ -770,7 +770,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasIgnAdvTable()
 		{
-			return isOpen() && (!((capabilities & IGN_TABLE_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & IGN_TABLE_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		
@@ -847,7 +847,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasMAFComp()
 		{
-			return isOpen() && ((!((capabilities & MAF_COMP_V1_CAPABILITY_MASK) == 0)) || (!((capabilities & MAF_COMP_V2_CAPABILITY_MASK) == 0)));
+			return isOpen() && (((capabilities & MAF_COMP_V1_CAPABILITY_MASK) != 0) || ((capabilities & MAF_COMP_V2_CAPABILITY_MASK) != 0));
 		}
 		
 		public int[] getMAFCompTable()
@@ -945,7 +945,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasSD()
 		{
-			return isOpen() && (!((capabilities & SPEED_DENSITY_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & SPEED_DENSITY_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getSDTable()
@@ -1026,7 +1026,7 @@ namespace drarono.ecucomm
 
 		protected internal virtual bool hasMiscBitsControl()
 		{
-			return isOpen() && (!((capabilities & MISC_BITS_V1_CAPABILITY_MASK) == 0) || !((capabilities & MISC_BITS_V2_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & MISC_BITS_V1_CAPABILITY_MASK) != 0 || (capabilities & MISC_BITS_V2_CAPABILITY_MASK) != 0);
 		}
 
 		public int getMiscBitsControl()
@@ -1041,7 +1041,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasFanControl()
 		{
-			return isOpen() && ((!((capabilities & FAN_CONTROL_V1_CAPABILITY_MASK) == 0)) || (!((capabilities & MISC_BITS_V1_CAPABILITY_MASK) == 0)) || !((capabilities & MISC_BITS_V2_CAPABILITY_MASK) == 0));
+			return isOpen() && (((capabilities & FAN_CONTROL_V1_CAPABILITY_MASK) != 0) || ((capabilities & MISC_BITS_V1_CAPABILITY_MASK) != 0) || (capabilities & MISC_BITS_V2_CAPABILITY_MASK) != 0);
 		}
 		
 		public int getFanControlBits()
@@ -1118,7 +1118,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasRPMTable()
 		{
-			return isOpen() && ((!((capabilities & RPM_CONTROL_V1_CAPABILITY_MASK) == 0)) || (!((capabilities & RPM_CONTROL_V2_CAPABILITY_MASK) == 0)));
+			return isOpen() && (((capabilities & RPM_CONTROL_V1_CAPABILITY_MASK) != 0) || ((capabilities & RPM_CONTROL_V2_CAPABILITY_MASK) != 0));
 		}
 		
 		public int[] getRPMTable()
@@ -1241,7 +1241,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasDashTable()
 		{
-			return isOpen() && (!((capabilities & DASH_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & DASH_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getDashTable()
@@ -1336,7 +1336,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasTPSTable()
 		{
-			return isOpen() && (!((capabilities & TPS_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & TPS_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getTPSTable()
@@ -1412,7 +1412,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasKnockTable()
 		{
-			return isOpen() && (!((capabilities & KNOCK_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & KNOCK_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getKnockTable()
@@ -1484,7 +1484,7 @@ namespace drarono.ecucomm
 		
 		protected internal virtual bool hasN2OTable()
 		{
-			return isOpen() && ((!((capabilities & N2O_V1_CAPABILITY_MASK) == 0)) || (!((capabilities & N2O_V2_CAPABILITY_MASK) == 0)));
+			return isOpen() && (((capabilities & N2O_V1_CAPABILITY_MASK) != 0) || ((capabilities & N2O_V2_CAPABILITY_MASK) != 0));
 		}
 		
 		public virtual int[] getN2OTable(bool useLoaded)
@@ -1596,7 +1596,7 @@ namespace drarono.ecucomm
 
 		protected internal virtual bool hasALSTable()
 		{
-			return isOpen() && (!((capabilities & ALS_V1_CAPABILITY_MASK) == 0));
+			return isOpen() && ((capabilities & ALS_V1_CAPABILITY_MASK) != 0);
 		}
 		
 		public int[] getALSTable()
@@ -1678,7 +1678,7 @@ namespace drarono.ecucomm
 
 		protected internal virtual bool hasMiscTools()
 		{
-			return isOpen() && (!((capabilities &(MISC_TOOLS_V1_CAPABILITY_MASK | MISC_TOOLS_V2_CAPABILITY_MASK)) == 0));
+			return isOpen() && ((capabilities &(MISC_TOOLS_V1_CAPABILITY_MASK | MISC_TOOLS_V2_CAPABILITY_MASK)) != 0);
 		}
 
 		public int[] getMiscTools()
