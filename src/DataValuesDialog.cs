@@ -86,7 +86,7 @@ namespace drarono
 		{
 			// Create Fonts
 			Font heading_font=new Font("Tahoma",9F,FontStyle.Bold);			
-			System.ComponentModel.ComponentResourceManager c2 = new System.ComponentModel.ComponentResourceManager(typeof(DataValuesDialog));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DataValuesDialog));
             this.label1 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
@@ -144,7 +144,7 @@ namespace drarono
 			this.leftlist.Rows.Fixed = 0;
 			this.leftlist.SelectionMode = C1.Win.C1FlexGrid.SelectionModeEnum.Cell;
 			this.leftlist.Size = new System.Drawing.Size(85, 181);
-			this.leftlist.StyleInfo = ((string)(c2.GetObject("leftlist.StyleInfo")));
+			this.leftlist.StyleInfo = ((string)(resources.GetObject("leftlist.StyleInfo")));
 			this.leftlist.SupportInfo = "]NU(^jb:0iv<>Tq{QZ=~3/V(nt";
             this.leftlist.TabIndex = 9;
 			this.leftlist.GotFocus += new System.EventHandler(this.ll_gotFocus);
@@ -170,7 +170,7 @@ namespace drarono
 			this.rightlist.SelectionMode = C1.Win.C1FlexGrid.SelectionModeEnum.Cell;
 			this.rightlist.ShowSort = false;
 			this.rightlist.Size = new System.Drawing.Size(87, 181);
-			this.rightlist.StyleInfo = ((string)(c2.GetObject("rightlist.StyleInfo")));
+			this.rightlist.StyleInfo = ((string)(resources.GetObject("rightlist.StyleInfo")));
 			this.rightlist.SupportInfo = "DIK*l*4)>TMZdp$\"aP-:%!VlX\u007Fqgu";
             this.rightlist.TabIndex = 8;
 			this.rightlist.GotFocus += new System.EventHandler(this.rlgotfocus);
@@ -758,10 +758,10 @@ namespace drarono
 			else
 				propsBtn.Enabled = false;
 
-			addBtn.Enabled=!(leftlist.RowSel == -1);
+			addBtn.Enabled= leftlist.RowSel != -1;
 
-			Object tAS=this.getSelectedGroupOrValue(selection);
-			renameBtn.Enabled= tAS != null;
+			Object selItem=this.getSelectedGroupOrValue(selection);
+			renameBtn.Enabled= selItem != null;
 		}
 
 		private void rightlist_EnterCell(object sender, System.EventArgs e)

@@ -159,7 +159,7 @@ namespace drarono
 
          public override void Looping()
 		{
- 		  miscDialog.Invoke(new System.EventHandler(UpdateText1));
+ 		  miscDialog.Invoke(new System.EventHandler(Attachall));
 		  while( !gotevent )
 	      {
 			System.Threading.Thread.Sleep(300);
@@ -187,7 +187,7 @@ namespace drarono
 		  miscDialog.setInjMask(miscTools[2]);
 		}
 
-		private void UpdateText1(object o, System.EventArgs e) 
+		private void Attachall(object o, System.EventArgs e) 
 		{
 		  miscDialog.Text = "Miscellaneous";
 		  miscDialog.Enabled = true;

@@ -132,7 +132,7 @@ namespace drarono.data
 			}
 			else
 			{
-				tmpValue = userProps.getProperty1(name, defaultValue);
+				tmpValue = userProps.getProperty(name, defaultValue);
 				if (tmpValue != null)
 					value1 = tmpValue;
 			}

@@ -44,7 +44,7 @@ namespace drarono.data
 		{
 			if (props == null)
 				loadProps();
-			return props.getProperty1(name, defaultValue);
+			return props.getProperty(name, defaultValue);
 		}
 
 		private static int getInt(string name, int defaultValue)

@@ -22,10 +22,5 @@ namespace drarono.data
 			store(sw, "DSMLink");
 			sw.Close();
 		}
-
-		public string getProperty1(string key, string defaultValue)
-		{
-			return getProperty(key, defaultValue);
-		}
 	}
 }
