@@ -282,8 +282,8 @@ namespace drarono.data
 			dataBlocks.Clear();
 			copyDatasetBlocks();
 
-			fireCalcsetEvent( 5 );
-			fireCalcsetEvent( 7 );
+			fireCalcsetEvent( CalcsetEvent.DESCS_RESET );
+			fireCalcsetEvent( CalcsetEvent.DATA_RESET );
 		}
 
 
@@ -373,24 +373,24 @@ namespace drarono.data
 			switch ( evnt.getID() )
 			{
 				case 1:
-					fireCalcsetEvent( 1 );
+					fireCalcsetEvent( CalcsetEvent.DATA_STARTED );
 					break;
 				case 2:
-					fireCalcsetEvent( 2 );
+					fireCalcsetEvent( CalcsetEvent.DATA_STOPPED );
 					break;
-				case 3:
-					fireCalcsetEvent( 3 );
+				case DatasetEvent.TYPE_FILENAME_CHANGED:
+					fireCalcsetEvent( CalcsetEvent.DATA_LOADED );
 					break;
 				case 4:
-					fireCalcsetEvent( 4 );
+					fireCalcsetEvent( CalcsetEvent.DATA_CONTINUED );
 					break;
-				case 5:
+				case DatasetEvent.TYPE_TOC_CHANGED:
 					handleTOCReset( evnt );
 					break;
-				case 6:
+				case DatasetEvent.TYPE_DATA_CHANGED:
 					handleDataReset( evnt );
 					break;
-				case 7:
+				case DatasetEvent.TYPE_DATA_RECEIVED:
 					handleDataReceived( evnt );
 					break;
 			}
@@ -487,7 +487,7 @@ namespace drarono.data
 
 
 			// let CalcsetListeners know
-			fireCalcsetEvent( 5 );
+			fireCalcsetEvent( CalcsetEvent.DESCS_RESET );
 		}
 
 
@@ -500,7 +500,7 @@ namespace drarono.data
 		private void handleDataReset( DatasetEvent evnt )
 		{
 			copyDatasetBlocks();
-			fireCalcsetEvent( 6 );
+			fireCalcsetEvent( CalcsetEvent.DATASET_RESET );
 		}
 
 

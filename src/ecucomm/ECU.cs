@@ -556,7 +556,7 @@ namespace drarono.ecucomm
 			loadedData = false;
 			doFetch = true;
 			
-			fireECUEvent(6);
+			fireECUEvent(ECUEvent.TYPE_DATASOURCE_RESET);
 		}
 		
 		public virtual int getECUID(bool fromECU)
@@ -2325,7 +2325,7 @@ namespace drarono.ecucomm
 						loadedData = hasCacheData;
 					else
 						closePorts();
-					fireECUEvent(6);
+					fireECUEvent(ECUEvent.TYPE_DATASOURCE_RESET);
 				}
 			}
 		}

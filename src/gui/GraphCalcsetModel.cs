@@ -30,7 +30,7 @@ namespace drarono.gui
 
 		public GraphCalcsetModel()
 		{
-			newDataEvent = new GraphDataEvent(this, 0);
+			newDataEvent = new GraphDataEvent(this, GraphDataEvent.NEW_DATA);
 			elements = new ArrayList();
 		}
 		
@@ -39,24 +39,24 @@ namespace drarono.gui
 			switch (evnt.getID())
 			{
 				
-				case 1: 
-				case 2: 
-				case 3: 
-				case 4: 
-				case 5: 
+				case CalcsetEvent.DATA_STARTED: 
+				case CalcsetEvent.DATA_STOPPED: 
+				case CalcsetEvent.DATA_LOADED: 
+				case CalcsetEvent.DATA_CONTINUED: 
+				case CalcsetEvent.DESCS_RESET: 
 					break;
 				
-				case 7: 
+				case CalcsetEvent.DATA_RESET: 
 					copyNewData();
-					fireGraphDataEvent(1);
+					fireGraphDataEvent(GraphDataEvent.DATA_UPDATE);
 					break;
 				
-				case 6: 
+				case CalcsetEvent.DATASET_RESET: 
 					copyNewData();
-					fireGraphDataEvent(2);
+					fireGraphDataEvent(GraphDataEvent.DATA_RESET);
 					break;
 				
-				case 8: 
+				case CalcsetEvent.DATA_RECEIVED: 
 					elements.Add(evnt.getDatablock().getValues());
 					newDataEvent.Values = evnt.getDatablock().getValues();
 					fireGraphDataChanged(newDataEvent);

@@ -12,7 +12,7 @@ namespace drarono.gui.graph
 		
 		public DefaultGraphModel():base()
 		{
-			newDataEvent = new GraphDataEvent(this, 0);
+			newDataEvent = new GraphDataEvent(this, GraphDataEvent.NEW_DATA);
 		}
 		
 		public virtual void  addElement(float[] array)
