@@ -45,7 +45,7 @@ namespace drarono.gui.graph
 				{
 					funcDescs = value;
 					if (!isAdjusting)
-						fireGraphEvent(1);
+						fireGraphEvent(GraphEvent.AXIS_UPDATE);
 				}
 			}
 			
@@ -338,7 +338,7 @@ namespace drarono.gui.graph
 			{
 				xInd = _xInd;
 				if (!isAdjusting)
-					fireGraphEvent(1);
+					fireGraphEvent(GraphEvent.AXIS_UPDATE);
 			}
 		}
 		
@@ -366,7 +366,7 @@ namespace drarono.gui.graph
 				
 				xOff = newXOff;
 				if (!isAdjusting)
-					fireGraphEvent(0);
+					fireGraphEvent(GraphEvent.BOUNDS_UPDATE);
 			}
 		}
 		
@@ -383,7 +383,7 @@ namespace drarono.gui.graph
 					setGraphPosition(markerPos, 0.5f);
 				
 				if (!isAdjusting)
-					fireGraphEvent(0);
+					fireGraphEvent(GraphEvent.BOUNDS_UPDATE);
 			}
 		}
 		
@@ -430,13 +430,13 @@ namespace drarono.gui.graph
 		public virtual void  graphDataChanged(System.Object event_sender, GraphDataEvent e)
 		{
 			//turn off the marker
-			if (e.ID == 2)
+			if (e.ID == GraphDataEvent.DATA_RESET)
 			{
 				markerOn = false;
 			}
 			
 			//if new data was added refresh every updateInterval new entries
-			if (e.ID == 0)
+			if (e.ID == GraphDataEvent.NEW_DATA)
 			{
 				receiveCount++;
 				
