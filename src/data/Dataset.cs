@@ -237,10 +237,14 @@ namespace drarono.data
 	    	lock( this ) {
 				FileStream fos = new FileStream(_filename, FileMode.Create);
 				BinaryWriter oss = new BinaryWriter(fos);
-				writeHeader(oss);
-				writeData(oss);
-				oss.Close();
-				fos.Close();
+				try {
+					writeHeader(oss);
+					writeData(oss);
+				}
+				finally {
+					oss.Close();
+					fos.Close();
+				}
 		    	setFilename(_filename);
 			}
 	    }
@@ -250,15 +254,19 @@ namespace drarono.data
 	    public void load(string _filename)
 	    {
 	    	lock( this ) {
-				FileStream fis = new FileStream(_filename, FileMode.OpenOrCreate);
+				FileStream fis = new FileStream(_filename, FileMode.Open);
 				BinaryReader iss = new BinaryReader(fis);
-				clearDatablocks();
-				ECU ecu = Environment.getECU();
-				ecu.resetLoadedData();
-				readHeader(iss);
-				readData(iss);
-				fis.Close();
-				iss.Close();
+				try {
+					clearDatablocks();
+					ECU ecu = Environment.getECU();
+					ecu.resetLoadedData();
+					readHeader(iss);
+					readData(iss);
+				}
+				finally {
+					fis.Close();
+					iss.Close();
+				}
 
 		    	setFilename(_filename);
 				fireDatasetEvent(DatasetEvent.TYPE_DATA_CHANGED);
@@ -298,6 +306,9 @@ namespace drarono.data
 	    {
 	    	lock( this ) {
 				int magicTest = ConvertEndianInt(reader.ReadInt32());
+				if( magicTest != magicNum ) {
+					throw new Exception("Not a DSMLink data file!");
+				}
 				int fileVers = ConvertEndianInt(reader.ReadInt32());
 				if( fileVers > LATEST_VERSION_IND ) {
 					throw new Exception("Unsupported file version!");
@@ -408,6 +419,9 @@ namespace drarono.data
    	    	lock( this ) {
 				resetKeepTOC(); // resets filename as well
 				setFilename(_filename);
+				if( captureOS != null )
+					captureOS.Close();	// an earlier capture's file that no stop closed
+				captureOS = null;
 
 				dumpAll = true;
 				if( _filename != null ) {

@@ -273,7 +273,7 @@ namespace drarono.ecucomm
 								throw new System.IO.IOException("No response received from setup");
 						    
 							int length = outStr.getLength();
-							if (length < 1)
+							if (length < 3)
 								throw new System.IO.IOException("Invalid response received from setup");
 						
 							ecuID = outStr.getData(0);
@@ -2164,7 +2164,7 @@ namespace drarono.ecucomm
 		{
 			lock (this)
 			{
-				return !((cachedIgnAdvTable == null && cachedFuelTable == null && cachedMAFCompTable == null && cachedSDTable == null && cachedRPMTable == null && cachedTPSTable == null && cachedKnockTable == null && cachedN2OTable == null && cachedALSTable == null && cachedDashTable == null) && cachedMiscTools == null);
+				return !((cachedIgnAdvTable == null && cachedFuelTable == null && cachedMAFCompTable == null && cachedSDTable == null && cachedRPMTable == null && cachedTPSTable == null && cachedKnockTable == null && cachedN2OTable == null && cachedALSTable == null && cachedDashTable == null) && cachedMiscTools == null && cachedFanBits == - 1);
 			}
 		}
 		private void  InitBlock()
@@ -2260,8 +2260,14 @@ namespace drarono.ecucomm
 			lock (this)
 			{
 				BinaryReader reader = new BinaryReader(new FileStream(_filename, FileMode.Open, FileAccess.Read));
-				readData(reader);
-				reader.Close();
+				try
+				{
+					readData(reader);
+				}
+				finally
+				{
+					reader.Close();
+				}
 			}
 		}
 
@@ -2290,8 +2296,8 @@ namespace drarono.ecucomm
 					os.Write(Dataset.ConvertEndianInt(1)); //yes, has cache data
 				
 				os.Write(Dataset.ConvertEndianInt(getCacheMask()));
-				os.Write(Dataset.ConvertEndianInt(ecuID));
-				os.Write(Dataset.ConvertEndianInt(serialNum));
+				os.Write(Dataset.ConvertEndianInt((loadedData)?loaded_ecuID:ecuID));
+				os.Write(Dataset.ConvertEndianInt(checkSerialNum()));
 				
 				writeArray(os, cachedIgnAdvTable);
 				writeArray(os, cachedFuelTable);
@@ -2334,6 +2340,8 @@ namespace drarono.ecucomm
 			lock (this)
 			{
 				int mn = Dataset.ConvertEndianInt(reader.ReadInt32());
+				if (mn != magicNum)
+					throw new System.IO.IOException("Not an ECU config file");
 				int ecuver = Dataset.ConvertEndianInt(reader.ReadInt32());
 				int has_data = Dataset.ConvertEndianInt(reader.ReadInt32());
 				

@@ -118,7 +118,7 @@ namespace drarono.ecucomm
 				sum += b;
 			}
 			if ((sum & 0xFF) != readByte(input))
-				throw new IOException("Bad checksum from ECU");
+				throw new InvalidDataException("Bad checksum from ECU");
 			return frame;
 		}
 

@@ -30,7 +30,17 @@ namespace drarono.ecucomm
 			{
 				while (!stopRequested)
 				{
-					ECUCmd frame = ECUCmd.readFrame(input);
+					ECUCmd frame;
+					try
+					{
+						frame = ECUCmd.readFrame(input);
+					}
+					catch (InvalidDataException e)
+					{
+						// one frame spoiled by line noise: its bytes are read, so the next one starts clean
+						Console.WriteLine(e.Message);
+						continue;
+					}
 					if (frame.getKind() == ECUCmd.STREAM)
 					{
 						gotStreamHandler handler = gotStreamEvt;
@@ -98,7 +108,7 @@ namespace drarono.ecucomm
 						return null;
 					Monitor.Wait(this, left);
 				}
-				ECUCmd got = reply;
+				ECUCmd got = (reply != null && reply.getCmd() == cmd) ? reply : null;
 				reply = null;
 				return got;
 			}

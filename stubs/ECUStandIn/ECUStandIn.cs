@@ -216,9 +216,9 @@ namespace drarono.standin
 						streamer = new Timer(new TimerCallback(streamFrame), stream, 50, 50);
 				}
 			}
-			catch (IOException)
+			catch (Exception)
 			{
-				// the program went offline
+				// the program went offline, or sent a spoiled frame
 			}
 			finally
 			{

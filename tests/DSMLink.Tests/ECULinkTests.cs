@@ -58,6 +58,12 @@ namespace DSMLink.Tests
 			Dataset ds = Dataset.getInstance();
 			string file = Setup.TempFile("capture.dat");
 			new ECUMap();	// a map made later keeps the known locations
+			// a start that finds no ECU lets go of its file for the next try
+			ds.readECUTOC();
+			ecu.setOnline(false);
+			Environment.set_PortID("1");
+			Assert.ThrowsAny<System.Exception>(() => ds.startCapture(file));
+			Environment.set_PortID(standIn.Ecu.getPort().ToString());
 			ds.startCapture(file);
 			Assert.True(ecu.isStreaming());
 			Thread.Sleep(1000);
@@ -75,6 +81,21 @@ namespace DSMLink.Tests
 			float[] last = ((Datablock)blocks[blocks.Count - 1]).getValues();
 			Assert.InRange(first[1], 3750000f / 6500, 3750000f / 800);
 			Assert.InRange(last[0] - first[0], 500000f, 2000000f);
+		}
+
+		[Fact]
+		public void TheReadThreadDropsANoisyFrameAndHandsEachReplyOnlyToItsCommand()
+		{
+			// a reply to command 2 with a wrong checksum, then a whole reply to command 4
+			ECUCmdInputStream noisy = new ECUCmdInputStream(new MemoryStream(new byte[] { 0x82, 1, 7, 0x00, 0x84, 1, 7, 0x8C }));
+			noisy.Run();
+			ECUCmd reply = noisy.waitReply(4, 1000);
+			Assert.NotNull(reply);
+			Assert.Equal(7, reply.getData(0));
+
+			ECUCmdInputStream closed = new ECUCmdInputStream(new MemoryStream(new byte[] { 0x84, 1, 7, 0x8C }));
+			closed.Run();
+			Assert.Null(closed.waitReply(2, 1000));
 		}
 
 		[Fact]

@@ -47,6 +47,19 @@ namespace DSMLink.Tests
 			Assert.Equal(2, blocks.Count);
 			Assert.Equal(new float[] { 50000, 1250, 22 }, ((Datablock)blocks[1]).getValues());
 			Assert.Equal(file, ds.getFilename());
+
+			// no file is made for a missing name; a file of zeros is refused; each failure lets go of its file
+			string missing = Setup.TempFile("missing.dat");
+			File.Delete(missing);
+			Assert.Throws<FileNotFoundException>(() => ds.load(missing));
+			Assert.False(File.Exists(missing));
+			string zeros = Setup.TempFile("zeros.dat");
+			File.WriteAllBytes(zeros, new byte[40]);
+			Assert.ThrowsAny<System.Exception>(() => ds.load(zeros));
+			File.WriteAllBytes(zeros, new byte[40]);
+			ds.reset();
+			Assert.ThrowsAny<System.Exception>(() => ds.saveAs(zeros));
+			File.WriteAllBytes(zeros, new byte[40]);
 		}
 
 		[Fact]
@@ -66,8 +79,23 @@ namespace DSMLink.Tests
 			Assert.False(loaded.hasReadCapability(ECU.KNOCK_V1_CAPABILITY_MASK));
 			Assert.Throws<NotLoadedException>(() => loaded.getKnockTable());
 
+			// saved again with no ECU on line, the file keeps the loaded ECU's identity
+			string copy = Setup.TempFile("copy.ecu");
+			loaded.saveAs(copy);
+			ECU again = new ECU();
+			again.load(copy);
+			Assert.Equal(4321, again.getSerialNum());
+			Assert.Equal(ECUMap.ECU_95_V2_ID, again.getECUID(false));
+
 			loaded.resetLoadedData();
 			Assert.False(loaded.isLoadedData());
+
+			// a file of zeros is no ECU file, and the failed load lets go of it
+			string zeros = Setup.TempFile("zeros.ecu");
+			File.WriteAllBytes(zeros, new byte[40]);
+			Assert.Throws<IOException>(() => loaded.load(zeros));
+			Assert.False(loaded.isLoadedData());
+			File.WriteAllBytes(zeros, new byte[40]);
 		}
 	}
 }
