@@ -607,7 +607,7 @@ namespace drarono
 			if(rsrcs.Count > 0){         //adjust extra items and add them there
 				//extras refinement to test for count exceeding max
 				string[] t2 = extraTOC.getVals();
-				if(rsrcs.Count + t2.Length < 8){
+				if(rsrcs.Count + t2.Length <= 8){
 					string[] ts = new string[t2.Length + rsrcs.Count];
 					System.Array.Copy(t2, 0, ts, 0, t2.Length);
 					System.Array.Copy(rsrcs.ToArray(), 0, ts, t2.Length, rsrcs.Count);

@@ -370,7 +370,7 @@ namespace drarono
                   //Convert then Store key and value
                   key = loadConvert(key);
                   value = loadConvert(value);
-                  Add(key, value);
+                  this[key] = value;
                }
             }
          }
@@ -549,7 +549,7 @@ namespace drarono
          }
          
          foreach (String key in Keys)
-            h.Add(key, this[key]);
+            h[key] = this[key];
       }
 
       private static char[] hexDigit = 

@@ -513,6 +513,7 @@ namespace drarono
                 // This way we only make ONE callback if the dialog is canceled.
                 propsUpdateDone = true;
             }
+			pdg.Dispose();
 			if (flexgridcalledfrom == 1)
 				leftlist.Focus();
 			else

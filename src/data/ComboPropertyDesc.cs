@@ -176,7 +176,7 @@ namespace drarono.data
 		
 		public void  persistValues(bool RetainLocally)
 		{
-			data.CalcProps.SetProperty( getPropName(), combobox.SelectedItem.ToString(), RetainLocally );
+			if ( combobox.SelectedItem != null ) data.CalcProps.SetProperty( getPropName(), combobox.SelectedItem.ToString(), RetainLocally );
 		}
 	} // class
 } // namespace

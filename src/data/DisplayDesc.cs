@@ -74,6 +74,8 @@ namespace drarono.data
             min = desc.min;
             max = desc.max;
             prec = desc.prec;
+            enabled = desc.enabled;
+            bRaw = desc.bRaw;
             try
             {
                 calcRoutine = (CalcRoutine)desc.calcRoutine.Clone();

@@ -164,7 +164,7 @@ namespace drarono.data
 
         public FloatPropertyDesc( System.String _displayName, System.String _propName ):base()
         {
-            minValue = Single.Epsilon;
+            minValue = Single.MinValue;
             maxValue = Single.MaxValue;
             defaultValue = Single.MaxValue;
             DisplayName = _displayName;

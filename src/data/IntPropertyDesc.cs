@@ -175,7 +175,7 @@ namespace drarono.data
 			panel.Height = 30 * (y + 1);
 			panel.Width = 245;
 			panel.Left = 0;
-			panel.Top = y;
+			panel.Top = 0;
 
 			nameLabel = new System.Windows.Forms.Label();
 			nameLabel.Text = DisplayName;

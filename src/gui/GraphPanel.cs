@@ -169,7 +169,7 @@ namespace drarono.gui {
 			int i;
 			
 			if (DescArea.Controls.Count != 0) {
-				for (i=0; i<DescArea.Controls.Count; i++) {
+				for (i=DescArea.Controls.Count-1; i>=0; i--) {
 					DescArea.Controls[i].Dispose();
 				}
 			    DescArea.Controls.Clear();

@@ -1,3 +1,5 @@
+using System.IO;
+using drarono;
 using drarono.data;
 using drarono.ecucomm;
 using Xunit;
@@ -52,6 +54,19 @@ namespace DSMLink.Tests
 			CalcProps.loadUserProps();
 			Assert.Equal(CalcProps.DISTANCE_UNITS_KILOMETER_VALUE, CalcProps.getProperty(CalcProps.DISTANCE_UNITS_PROPNAME));
 			CalcProps.SetProperty(CalcProps.DISTANCE_UNITS_PROPNAME, CalcProps.DISTANCE_UNITS_MILES_VALUE, false);
+		}
+
+		[Fact]
+		public void APrefsKeyGivenTwiceTakesItsLastValueAndAnOwnValueHidesItsDefault()
+		{
+			string file = Setup.TempFile("twice.prefs.txt");
+			File.WriteAllText(file, "ECU.port=47000\nECU.port=47001\n");
+			PersistedCaseProps prefs = new PersistedCaseProps(file);
+			Assert.Equal("47001", prefs.getProperty("ECU.port"));
+
+			Properties own = new Properties(prefs);
+			own.setProperty("ECU.port", "47002");
+			Assert.Single(own.propertyNames());
 		}
 	}
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 using drarono;
 using drarono.data;
+using drarono.data.Calcroutines;
 using drarono.gui;
 using Xunit;
 using Environment = drarono.data.Environment;
@@ -55,6 +58,8 @@ namespace DSMLink.Tests
 			Thread worker = UI.Start(command);
 			DataValuesDialog dialog = command.valuesDialog;
 			Assert.True(UI.WaitFor(() => dialog.Text == "Values"));
+			Control[] oldRows = UI.Do(() => graph.Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<CheckBox>()).ToArray());
+			Assert.NotEmpty(oldRows);
 			UI.Do(() =>
 			{
 				C1FlexGrid right = (C1FlexGrid)UI.Find(dialog, "rightlist");
@@ -71,6 +76,7 @@ namespace DSMLink.Tests
 			Assert.Equal("RPM,Speed,ThrotPos,Timing,AirFlow", Environment.getDefaultCalcsetString());
 			Assert.True(UI.Do(() => graph.isDescDisplayed(4)));
 			Assert.False(UI.Do(() => graph.isDescDisplayed(5)));
+			Assert.All(oldRows, c => Assert.True(c.IsDisposed));
 			Assert.True(dialog.IsDisposed);
 		}
 
@@ -97,6 +103,21 @@ namespace DSMLink.Tests
 			Assert.Contains("RawBatVolts", Dataset.getInstance().getECUTOC().getVals());
 			// the MDP sensor's input (0x97) carries GreddyBoost52
 			Assert.Equal(new System.Collections.ArrayList { 0x97, 0x90 }, Environment.getECU().getTable());
+
+			// seven extras take an eighth
+			Environment.getECU().setTable(new ArrayList { 0xB7, 0xB8, 0xB9, 0xBA, 0xD1, 0xD7, 0xD8 });
+			command = UI.Do(() => new ECUCapturedValuesCommandThread());
+			worker = UI.Start(command);
+			dialog = command.capturedDialog;
+			Assert.True(UI.WaitFor(() => dialog.Text == "Captured Values"));
+			UI.Do(() =>
+			{
+				Pick(dialog.sourceList, "Battery");
+				dialog.BeginInvoke(new Action(() => UI.Click(dialog, "addBtn")));
+			});
+			UI.Do(() => UI.Click(dialog, "ok_btn"));
+			Assert.True(worker.Join(10000));
+			Assert.Equal(8, Environment.getECU().getTable().Count);
 			Environment.getECU().setTable(new System.Collections.ArrayList());
 		}
 
@@ -127,10 +148,21 @@ namespace DSMLink.Tests
 				FindCombo(props).SelectedItem = CalcProps.TEMPERATURE_UNITS_CELCIUS_VALUE;
 				FindButton(props, "OK").PerformClick();
 			});
-			Assert.True(UI.WaitFor(() => !props.Visible));
+			Assert.True(UI.WaitFor(() => props.IsDisposed));
 			UI.Do(() => UI.Click(dialog, "cancelBtn"));
 			Assert.True(worker.Join(10000));
 			Assert.Equal(21f, ((Datablock)Calcset.getInstance().getDatablocks()[0]).getValues()[1], 2);
+
+			// a stored unit that is no option stays when none is picked, and each row keeps its height
+			CalcProps.SetProperty(CalcProps.TEMPERATURE_UNITS_PROPNAME, "Kelvin", true);
+			SimplePropertyEditPanel panel = new SimplePropertyEditPanel(new ArrayList { BasicTempCalc.TemperatureUnitsDesc, TorqueCalc.TireWidthDesc, TorqueCalc.RimDiamDesc });
+			UI.Do(() =>
+			{
+				panel.initialize();
+				panel.persistValues(true);
+			});
+			Assert.Equal("Kelvin", CalcProps.getProperty(CalcProps.TEMPERATURE_UNITS_PROPNAME));
+			Assert.All(panel.Controls.Cast<Control>(), c => Assert.Equal(5, c.Top % 30));
 			CalcProps.SetProperty(CalcProps.TEMPERATURE_UNITS_PROPNAME, CalcProps.TEMPERATURE_UNITS_FARENHEIT_VALUE, true);
 		}
 

@@ -122,7 +122,7 @@ grfx.DrawLines(linePen, linePts);
 			public static System.Drawing.Point GetTextSize(Graphics graphics, Font graphicsFont, string text, int width, StringFormat format)
 			{
 				System.Drawing.Point point = new System.Drawing.Point();
-				System.Drawing.SizeF sizef = graphics.MeasureString(text, graphicsFont);
+				System.Drawing.SizeF sizef = graphics.MeasureString(text, graphicsFont, width, format);
 				point.X = (int) sizef.Width;
 				point.Y = (int) sizef.Height;
 				return point;
