@@ -87,5 +87,24 @@ namespace DSMLink.Tests
 			Assert.Equal(12.0625f, Calc(new AEMWidebandCalc(), new[] { "AEM-WBO2" }, 102), 3);
 			Assert.Equal(13.24f, Calc(new AEMWidebandGaugeRev1Calc(), new[] { "AEM-WBO2-gauge-r1" }, 102), 2);
 		}
+
+		[Fact]
+		public void TorqueStartsEachPassAfresh()
+		{
+			TorqueCalc calc = new TorqueCalc();
+			calc.setInfo(new TOC(1, new[] { "RawMPR", "LatestSpeed" }), null);
+			float Pass()
+			{
+				calc.reset();
+				float torque = 0;
+				// a pull in fifth: the rev period falls as the speed climbs, a block every 50 ms
+				for (int i = 0; i < 8; i++)
+					torque = calc.next(new float[] { i * 50000, 1875 - i * 10, 40 + i });
+				return torque;
+			}
+			float first = Pass();
+			Assert.NotEqual(0f, first);
+			Assert.Equal(first, Pass());
+		}
 	}
 }

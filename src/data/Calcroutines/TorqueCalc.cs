@@ -210,6 +210,9 @@ namespace drarono.data.Calcroutines
 			revCalc.reset();
 			mphCalc.reset();
 			runAvg.reset();
+			prevTime = 0;
+			prevVelocity = 0;
+			prevTorque = 0;
 			
 			minTorque = CalcProps.getIntProperty("Torque.min", - 500);
 			maxTorque = CalcProps.getIntProperty("Torque.max", 1000);
